@@ -7,13 +7,13 @@ namespace K_LicenseMaster.UI
     public static class LicenseBootstrap
     {
         /// <summary>
-        /// Any status other than NotRegistered returns true without showing the dialog. Callers
-        /// that need Registered or Trial should use IsAccessAllowed instead.
+        /// Any status other than Expired returns true without showing the dialog. Callers
+        /// that need Licensed or Trial should use IsAccessAllowed instead.
         /// </summary>
         public static bool EnsureLicensedOrRegister(IWin32Window owner = null)
         {
             var info = LicenseManager.GetStatus();
-            if (info.Status != LicenseManager.LicenseStatus.NotRegistered)
+            if (info.Status != LicenseManager.LicenseStatus.Expired)
                 return true;
 
             using (var f = new frm_register())
@@ -23,17 +23,17 @@ namespace K_LicenseMaster.UI
                 // Status is read again because an OK result alone does not prove that a key or
                 // trial was stored.
                 var after = LicenseManager.GetStatus();
-                return after.Status != LicenseManager.LicenseStatus.NotRegistered;
+                return after.Status != LicenseManager.LicenseStatus.Expired;
             }
         }
 
         /// <summary>
-        /// Only Registered and Trial allow access. Every other status is denied.
+        /// Only Licensed and Trial allow access. Every other status is denied.
         /// </summary>
         public static bool IsAccessAllowed()
         {
             var info = LicenseManager.GetStatus();
-            return info.Status == LicenseManager.LicenseStatus.Registered
+            return info.Status == LicenseManager.LicenseStatus.Licensed
                 || info.Status == LicenseManager.LicenseStatus.Trial;
         }
 

@@ -34,7 +34,7 @@ namespace K_LicenseMaster.UI
             else
             {
                 var info = LicenseManager.GetStatus();
-                if (info.Status == LicenseManager.LicenseStatus.Registered)
+                if (info.Status == LicenseManager.LicenseStatus.Licensed)
                 {
                     lbl.Text = "  ลงทะเบียนแล้ว  ";
                     lbl.ForeColor = Color.Green;
@@ -48,7 +48,7 @@ namespace K_LicenseMaster.UI
                 }
                 else
                 {
-                    // Every status other than Registered or Trial is shown as expired.
+                    // Every status other than Licensed or Trial is shown as expired.
                     lbl.Text = "  หมดอายุ License  ";
                     lbl.ForeColor = Color.Red;
                 }

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using K_LicenseMaster.Core;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RentRoom.Tests
+{
+    /// <summary>Drives forms the way a user does and closes the dialogs they open.</summary>
+    public static class Ui
+    {
+        public static T Get<T>(object owner, string field) where T : class =>
+            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                ?.GetValue(owner) as T;
+
+        /// <summary>
+        /// Runs action on a UI thread of its own while a timer closes each message box (its text is
+        /// returned) and hands every other modal form to onDialog once.
+        /// </summary>
+        public static List<string> Run(Action action, Action<Form> onDialog = null)
+        {
+            var texts = new List<string>();
+            Exception error = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try { RunHere(action, onDialog, texts); }
+                catch (Exception ex) { error = ex; }
+            });
+            thread.SetApartmentState(System.Threading.ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null) throw new Exception("UI run failed", error);
+            return texts;
+        }
+
+        private static void RunHere(Action action, Action<Form> onDialog, List<string> texts)
+        {
+            var handed = new HashSet<Form>();
+            var timer = new Timer { Interval = 40 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        texts.Add(Get<string>(f, "msgbox_text"));
+                        f.Close();
+                    }
+                    else if (f.Modal && f.Visible && onDialog != null && handed.Add(f))
+                        f.BeginInvoke(onDialog, f); // later, so that a dialog it opens does not stop this timer
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+        }
+
+        /// <summary>A licence configuration with a registry path of its own, so each test starts clean.</summary>
+        public static void FreshLicense(int trialDays = 15)
+        {
+            LicenseConfig.Configure(new LicenseSettings
+            {
+                RegistryPath = @"SOFTWARE\RentRoomTests\" + Guid.NewGuid().ToString("N"),
+                AppSecret = "TEST-SECRET",
+                TrialDays = trialDays,
+                ProductDisplayName = "Test"
+            });
+        }
+    }
+}

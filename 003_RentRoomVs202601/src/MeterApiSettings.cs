@@ -18,7 +18,7 @@ namespace RentRoomVs2026_01
         {
             get
             {
-                string value = ConfigurationManager.AppSettings["MeterApiEnabled"];
+                string value = ReadSetting("MeterApiEnabled");
                 if (string.IsNullOrWhiteSpace(value))
                 {
                     return false;
@@ -38,7 +38,7 @@ namespace RentRoomVs2026_01
             get
             {
                 int port = 9080;
-                string value = ConfigurationManager.AppSettings["MeterApiPort"];
+                string value = ReadSetting("MeterApiPort");
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     int parsed;
@@ -59,7 +59,7 @@ namespace RentRoomVs2026_01
         {
             get
             {
-                string value = ConfigurationManager.AppSettings["MeterApiQrIpAddress"];
+                string value = ReadSetting("MeterApiQrIpAddress");
                 return string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
             }
         }
@@ -92,6 +92,15 @@ namespace RentRoomVs2026_01
             {
                 handler(null, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Reads the config file itself: Mono's RefreshSection does not reload
+        /// ConfigurationManager.AppSettings after Save.
+        /// </summary>
+        private static string ReadSetting(string key)
+        {
+            return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[key]?.Value;
         }
 
         private static void SetAppSetting(Configuration config, string key, string value)

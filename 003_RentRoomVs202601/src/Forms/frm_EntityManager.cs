@@ -939,8 +939,8 @@ namespace RentRoomVs2026_01.Forms
                 }
                 else
                 {
-                    cmbFilter.DisplayMember = nameof(ComboItem.Text);
-                    cmbFilter.ValueMember = nameof(ComboItem.Value);
+                    cmbFilter.DisplayMember = nameof(LookupItem.Text);
+                    cmbFilter.ValueMember = nameof(LookupItem.Value);
                     cmbFilter.DataSource = _config.FilterOptionsProvider();
                     lblFilter.Visible = true;
                     cmbFilter.Visible = true;
@@ -953,8 +953,8 @@ namespace RentRoomVs2026_01.Forms
                     return;
                 }
 
-                cmbFilter2.DisplayMember = nameof(ComboItem.Text);
-                cmbFilter2.ValueMember = nameof(ComboItem.Value);
+                cmbFilter2.DisplayMember = nameof(LookupItem.Text);
+                cmbFilter2.ValueMember = nameof(LookupItem.Value);
                 cmbFilter2.DataSource = _config.Filter2OptionsProvider();
                 lblFilter2.Visible = true;
                 cmbFilter2.Visible = true;
@@ -977,8 +977,8 @@ namespace RentRoomVs2026_01.Forms
                         continue;
                     }
 
-                    comboBox.DisplayMember = nameof(ComboItem.Text);
-                    comboBox.ValueMember = nameof(ComboItem.Value);
+                    comboBox.DisplayMember = nameof(LookupItem.Text);
+                    comboBox.ValueMember = nameof(LookupItem.Value);
                     comboBox.DataSource = field.OptionsProvider();
                 }
             }

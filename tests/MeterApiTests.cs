@@ -1,0 +1,101 @@
+using System;
+using System.Configuration;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using Newtonsoft.Json.Linq;
+using RentRoomVs2026_01;
+using RentRoomVs2026_01.Api;
+using Xunit;
+
+namespace RentRoom.Tests
+{
+    public class MeterApiTests : IDisposable
+    {
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public void Dispose() => MeterApiHost.Stop();
+
+        [Fact]
+        public void Host_ServesInfoAndMobilePage_AndFreesThePortOnStop()
+        {
+            int port = FreePort();
+            MeterApiSettings.Save(true, port, "");
+            MeterApiHost.Start();
+            Assert.True(MeterApiHost.IsRunning);
+
+            using (var http = new HttpClient())
+            {
+                string root = "http://127.0.0.1:" + port + "/";
+                JObject info = JObject.Parse(http.GetStringAsync(root + "api/info").Result);
+                Assert.Equal(port, (int)info["port"]);
+                Assert.Equal(MeterApiHost.GetAllLocalIPv4Addresses().Count, ((JArray)info["localIpAddresses"]).Count);
+                Assert.Contains("api/meters", http.GetStringAsync(root).Result);
+                Assert.Contains("api/rooms", http.GetStringAsync(root + "m").Result);
+            }
+
+            MeterApiHost.Stop();
+            Assert.False(MeterApiHost.IsRunning);
+            var again = new TcpListener(IPAddress.Any, port);
+            again.Start();
+            again.Stop();
+            MeterApiHost.Start();
+            Assert.True(MeterApiHost.IsRunning);
+        }
+
+        [Fact]
+        public void Start_OnATakenPort_FailsWithLastError()
+        {
+            int port = FreePort();
+            var taken = new TcpListener(IPAddress.Any, port);
+            taken.Start();
+            try
+            {
+                MeterApiSettings.Save(true, port, "");
+                var ex = Assert.ThrowsAny<Exception>(() => MeterApiHost.Start());
+                Assert.Contains("netsh http add urlacl", MeterApiHost.GetFullExceptionMessage(ex));
+                Assert.False(MeterApiHost.IsRunning);
+                Assert.False(string.IsNullOrWhiteSpace(MeterApiHost.LastError));
+            }
+            finally
+            {
+                taken.Stop();
+            }
+        }
+
+        [Fact]
+        public void Settings_SaveRefusesPortOutOfRange_OtherwiseWritesAndRaisesChanged()
+        {
+            MeterApiSettings.Save(false, 9080, "");
+            int raised = 0;
+            EventHandler onChange = (s, e) => raised++;
+            MeterApiSettings.SettingsChanged += onChange;
+            try
+            {
+                Assert.Throws<ArgumentOutOfRangeException>(() => MeterApiSettings.Save(true, 1023, "10.1.1.1"));
+                Assert.Throws<ArgumentOutOfRangeException>(() => MeterApiSettings.Save(true, 65536, "10.1.1.1"));
+                Assert.False(MeterApiSettings.IsEnabled);
+                Assert.Equal(0, raised);
+
+                MeterApiSettings.Save(true, 9555, " 10.1.1.1 ");
+                Assert.True(MeterApiSettings.IsEnabled);
+                Assert.Equal(9555, MeterApiSettings.Port);
+                Assert.Equal("10.1.1.1", MeterApiSettings.QrIpAddress);
+                Assert.Equal("http://10.1.1.1:9555/", MeterApiHost.BaseUrl);
+                Assert.Equal(1, raised);
+            }
+            finally
+            {
+                MeterApiSettings.SettingsChanged -= onChange;
+                MeterApiSettings.Save(false, 9080, "");
+            }
+        }
+    }
+}

@@ -1,12 +1,15 @@
 #!/usr/bin/env bash
-# Builds and starts the program under Mono (under Xvfb when there is no display).
+# Builds and starts the program under Mono (under Xvfb when there is no display), with the SQL
+# Server stand-in over PostgreSQL running for as long as the program does.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build 003_RentRoomVs202601/RentRoomVs2026_01.csproj -c Release -nologo -v q >/dev/null
-export MONO_IOMAP=all
+dotnet build RentRoom.sln -c Release -nologo -v q >/dev/null
+stubs/SqlServerStandIn/service.sh up
+trap 'stubs/SqlServerStandIn/service.sh down' EXIT
+export MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH"
 app=003_RentRoomVs202601/bin/Release/net48/RentRoomVs2026_01.exe
 if [ -n "${DISPLAY:-}" ]; then
-  exec mono "$app"
+  mono "$app"
 else
-  exec xvfb-run -a -s "-screen 0 1280x1024x24" mono "$app"
+  xvfb-run -a -s "-screen 0 1280x1024x24" mono "$app"
 fi

@@ -1,9 +1,19 @@
 #!/usr/bin/env bash
-# Builds everything and runs every test under Mono and Xvfb; exits non-zero when a build or a test fails.
+# Builds everything and runs every test under Mono and Xvfb, against the SQL Server stand-in over
+# PostgreSQL; exits non-zero when a build or a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build RentRoom.sln -c Release -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+
+# The tests' database starts empty; the connection the program saved is forgotten before and after.
+standin=stubs/SqlServerStandIn/service.sh
+saved=/usr/share/RentRoom2026/ConnectDB.config
+"$standin" up
+runuser -u postgres -- psql -qc "DROP DATABASE IF EXISTS roomrentaldb_test WITH (FORCE)" >/dev/null
+rm -f "$saved"
+trap '"$standin" down; rm -f "$saved"' EXIT
+
 # Each run gets a home of its own, so the licence values the tests write to the registry start clean.
 export HOME="$(mktemp -d)" MONO_IOMAP=all
 log="$HOME/tests.log"

@@ -3,7 +3,7 @@
 # PostgreSQL; exits non-zero when a build or a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build RentRoom.sln -c Release -nologo -v q
+dotnet build RentRoom.sln -c Release -nologo -v q -clp:ErrorsOnly
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 
 # The tests' database starts empty; the connection the program saved is forgotten before and after.
@@ -18,7 +18,7 @@ trap '"$standin" down; rm -f "$saved"' EXIT
 export HOME="$(mktemp -d)" MONO_IOMAP=all
 log="$HOME/tests.log"
 status=0
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/RentRoom.Tests.dll -parallel none 2>&1 | tee "$log" || status=$?
+timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/RentRoom.Tests.dll -parallel none 2>&1 | tee "$log" || status=$?
 # The runner's summary as the plain closing line: N passed, N failed.
 grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "$log" | tail -1 |
   awk -F'[:,] *' '{ printf "%d passed, %d failed, %d skipped\n", $2 - $4 - $6 - $8, $4 + $6, $8 }'

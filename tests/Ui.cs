@@ -33,7 +33,7 @@ namespace RentRoom.Tests
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
             thread.Start();
             thread.Join();
-            if (error != null) throw new Exception("UI run failed", error);
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             return texts;
         }
 

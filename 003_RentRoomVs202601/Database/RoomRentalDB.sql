@@ -13,7 +13,7 @@ CREATE TABLE tbl_RoomType
 CREATE TABLE tbl_Room
 (
     AID INT IDENTITY(1,1) PRIMARY KEY,
-    Room_ID INT NULL,
+    Room_ID INT NULL UNIQUE,
     Room_Number NVARCHAR(20) NOT NULL,
     Room_TypeID INT NULL REFERENCES tbl_RoomType (Room_TypeID),
     Room_Price DECIMAL(10, 2) NULL,
@@ -25,9 +25,6 @@ CREATE TABLE tbl_Room
     Date_Create DATETIME NULL DEFAULT GETDATE(),
     Date_Update DATETIME NULL
 );
-
--- Room_ID is given by the screens; a room added without one keeps it NULL.
-CREATE UNIQUE INDEX UX_tbl_Room_Room_ID ON tbl_Room (Room_ID) WHERE Room_ID IS NOT NULL;
 
 CREATE TABLE tbl_Tenants
 (

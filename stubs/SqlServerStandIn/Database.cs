@@ -62,7 +62,7 @@ UPDATE pg_cast SET castcontext = 'a' WHERE castsource = 'integer'::regtype AND c
                     }
                 }
 
-                var db = new Database(new NpgsqlConnectionStringBuilder(settings.PostgreSql) { Database = key }.ConnectionString);
+                var db = new Database(new NpgsqlConnectionStringBuilder(settings.PostgreSql) { Database = key, IncludeErrorDetail = true }.ConnectionString);
                 using (NpgsqlConnection conn = db.Connect())
                 {
                     using (var cmd = new NpgsqlCommand(Helpers, conn)) cmd.ExecuteNonQuery();

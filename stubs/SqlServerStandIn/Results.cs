@@ -131,16 +131,16 @@ namespace SqlServerStandIn
     public static class Errors
     {
         /// <summary>SQL Server's number and text for what PostgreSQL refused.</summary>
-        public static (int Number, string Text) FromPostgres(Exception ex)
+        public static (int Number, string Text) FromPostgres(Exception ex, Database db)
         {
-            if (ex is SqlServerError own) return (own.Number, own.Message);
             if (!(ex is PostgresException pg)) return (50000, ex.Message);
-            string table = pg.TableName ?? "", column = pg.ColumnName ?? "", constraint = pg.ConstraintName ?? "";
+            var none = new Dictionary<string, string>();
+            string table = db.Spell(pg.TableName ?? "", none), column = db.Spell(pg.ColumnName ?? "", none), constraint = pg.ConstraintName ?? "";
             switch (pg.SqlState)
             {
                 case "23505":
                     var key = Regex.Match(pg.Detail ?? "", @"=\((.*)\)");
-                    return (2627, "Violation of PRIMARY KEY constraint '" + constraint + "'. Cannot insert duplicate key in object 'dbo." + table +
+                    return (2627, "Violation of " + (constraint.EndsWith("_pkey") ? "PRIMARY" : "UNIQUE") + " KEY constraint '" + constraint + "'. Cannot insert duplicate key in object 'dbo." + table +
                         "'. The duplicate key value is (" + (key.Success ? key.Groups[1].Value : "") + ").");
                 case "23503":
                     return (547, (pg.Detail ?? "").Contains("still referenced")
@@ -164,11 +164,5 @@ namespace SqlServerStandIn
                     return (50000, pg.MessageText);
             }
         }
-    }
-
-    public sealed class SqlServerError : Exception
-    {
-        public SqlServerError(int number, string message) : base(message) { Number = number; }
-        public int Number { get; }
     }
 }

@@ -175,23 +175,20 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// Parameters go to PostgreSQL as untyped text, so that it converts them from the context as
-        /// SQL Server converts implicitly; binary values stay bytea.
+        /// Text goes to PostgreSQL untyped, so that it converts it from the context as SQL Server
+        /// converts implicitly; other values keep their type. A NULL is written into the statement
+        /// itself (see Interpreter), where it needs no type.
         /// </summary>
         private static NpgsqlParameter ToParameter(string name, object value)
         {
-            if (value is byte[] bytes)
-                return new NpgsqlParameter(name.TrimStart('@'), NpgsqlDbType.Bytea) { Value = bytes };
-            string text;
+            name = name.TrimStart('@');
             switch (value)
             {
-                case null: text = null; break;
-                case DateTime d: text = d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture); break;
-                case bool b: text = b ? "true" : "false"; break;
-                case IFormattable f: text = f.ToString(null, CultureInfo.InvariantCulture); break;
-                default: text = value.ToString(); break;
+                case null: return new NpgsqlParameter(name, DBNull.Value);
+                case string text: return new NpgsqlParameter(name, NpgsqlDbType.Unknown) { Value = text };
+                case DateTime d: return new NpgsqlParameter(name, NpgsqlDbType.Timestamp) { Value = DateTime.SpecifyKind(d, DateTimeKind.Unspecified) };
+                default: return new NpgsqlParameter(name, value);
             }
-            return new NpgsqlParameter(name.TrimStart('@'), NpgsqlDbType.Unknown) { Value = (object)text ?? DBNull.Value };
         }
 
         private static object ReadParameterValue(TdsReader r)
@@ -332,14 +329,15 @@ namespace SqlServerStandIn
                     if (result.Columns != null) ResultWriter.Write(w, result);
                     ushort status = (ushort)((result.RowCount >= 0 ? TokenWriter.DoneCount : 0) | (!rpc && i < results.Count - 1 ? TokenWriter.DoneMore : 0));
                     if (rpc) status |= TokenWriter.DoneMore;
-                    w.Done(done, status, Math.Max(result.RowCount, 0));
+                    w.Done(done, status, Math.Max(result.RowCount, 0), result.Columns != null);
                 }
                 if (results.Count == 0 && !rpc) w.Done(0xFD, 0, 0);
                 if (rpc) { w.ReturnStatus(0); w.Done(0xFE, 0, 0); }
             }
             catch (Exception ex)
             {
-                var (number, text) = Errors.FromPostgres(ex);
+                var (number, text) = Errors.FromPostgres(ex, _db);
+                Console.Error.WriteLine("error " + number + ": " + ex.Message + "\n  in: " + sql.Trim());
                 w.Error(number, text);
                 w.Done(rpc ? (byte)0xFE : (byte)0xFD, TokenWriter.DoneError, 0);
             }

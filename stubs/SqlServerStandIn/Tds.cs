@@ -139,11 +139,12 @@ namespace SqlServerStandIn
 
         public const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
 
-        public void Done(byte token, ushort status, long rowCount)
+        /// <summary>curCmd tells SqlClient whether the count is of rows read (SELECT) or changed.</summary>
+        public void Done(byte token, ushort status, long rowCount, bool select = true)
         {
             _w.Write(token);
             _w.Write(status);
-            _w.Write((ushort)0xC1);
+            _w.Write((ushort)(select ? 0xC1 : 0xC3));
             _w.Write(rowCount);
         }
 

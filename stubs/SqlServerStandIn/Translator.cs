@@ -164,6 +164,7 @@ namespace SqlServerStandIn
                         Tok prev = list[list.Count - 1];
                         bool continues = (t.Is("SELECT") && ((head == "INSERT" && !list.Any(x => x.Is("VALUES"))) || prev.Is("UNION") || prev.Is("ALL") || prev.Is("EXCEPT") || prev.Is("INTERSECT")) && !list.Any(x => x.Is("SELECT") && head == "INSERT"))
                             || (t.Is("SET") && head == "UPDATE")
+                            || (t.Is("DROP") && head == "ALTER")
                             || (t.Is("DELETE") && prev.Is("ON"));
                         if (!continues) break;
                     }
@@ -353,10 +354,11 @@ namespace SqlServerStandIn
 
         private Result Execute(List<Tok> tokens)
         {
-            string sql = Translator.Translate(tokens);
+            var nulls = new HashSet<string>(_parameters.Where(p => p.Value == DBNull.Value).Select(p => "@" + p.ParameterName), StringComparer.OrdinalIgnoreCase);
+            string sql = Translator.Translate(tokens.Select(t => t.Kind == TokKind.Var && nulls.Contains(t.Text) ? new Tok(TokKind.Word, "NULL") : t).ToList());
             using (var cmd = new NpgsqlCommand(sql, _pg, _tx))
             {
-                foreach (NpgsqlParameter p in _parameters)
+                foreach (NpgsqlParameter p in _parameters.Where(p => p.Value != DBNull.Value))
                     cmd.Parameters.Add(p.Clone());
                 using (NpgsqlDataReader reader = cmd.ExecuteReader())
                 {

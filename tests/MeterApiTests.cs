@@ -21,7 +21,11 @@ namespace RentRoom.Tests
             return port;
         }
 
-        public void Dispose() => MeterApiHost.Stop();
+        public void Dispose()
+        {
+            MeterApiHost.Stop();
+            MeterApiSettings.Save(false, 9080, "");
+        }
 
         [Fact]
         public void Host_ServesInfoAndMobilePage_AndFreesThePortOnStop()

@@ -19,15 +19,15 @@ namespace RentRoom.Tests
 
         /// <summary>
         /// Runs action on a UI thread of its own while a timer closes each message box (its text is
-        /// returned) and hands every other modal form to onDialog once.
+        /// returned; a question gets answer) and hands every other modal form to onDialog once.
         /// </summary>
-        public static List<string> Run(Action action, Action<Form> onDialog = null)
+        public static List<string> Run(Action action, Action<Form> onDialog = null, DialogResult answer = DialogResult.Yes)
         {
             var texts = new List<string>();
             Exception error = null;
             var thread = new System.Threading.Thread(() =>
             {
-                try { RunHere(action, onDialog, texts); }
+                try { RunHere(action, onDialog, texts, answer); }
                 catch (Exception ex) { error = ex; }
             });
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
@@ -37,7 +37,7 @@ namespace RentRoom.Tests
             return texts;
         }
 
-        private static void RunHere(Action action, Action<Form> onDialog, List<string> texts)
+        private static void RunHere(Action action, Action<Form> onDialog, List<string> texts, DialogResult answer)
         {
             var handed = new HashSet<Form>();
             var timer = new Timer { Interval = 40 };
@@ -48,7 +48,9 @@ namespace RentRoom.Tests
                     if (f.GetType().Name == "MessageBoxForm")
                     {
                         texts.Add(Get<string>(f, "msgbox_text"));
-                        f.Close();
+                        // Questions get the answer asked for; other boxes are closed.
+                        Button button = Get<Button[]>(f, "buttons")?.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == answer.ToString());
+                        if (button != null) button.PerformClick(); else f.Close();
                     }
                     else if (f.Modal && f.Visible && onDialog != null && handed.Add(f))
                         f.BeginInvoke(onDialog, f); // later, so that a dialog it opens does not stop this timer

@@ -20,6 +20,9 @@ namespace RentRoom.Tests
         {
             RentRoomLicenseConfig.Initialize();
             DatabaseSchemaUpdater.ApplyPendingUpdates();
+            // Main windows of earlier tests are gone; they leave their settings handler behind.
+            typeof(MeterApiSettings).GetField("SettingsChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            MeterApiSettings.Save(false, 9080, "");
             Assert.True(UserAuthentication.Authenticate(user, password, out string message), message);
             var main = new frm_main();
             main.Show();

@@ -48,6 +48,7 @@ namespace RentRoom.Tests
                     if (f.GetType().Name == "MessageBoxForm")
                     {
                         texts.Add(Get<string>(f, "msgbox_text"));
+                        Console.Error.WriteLine("message box: " + texts[texts.Count - 1]);
                         // Questions get the answer asked for; other boxes are closed.
                         Button button = Get<Button[]>(f, "buttons")?.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == answer.ToString());
                         if (button != null) button.PerformClick(); else f.Close();
@@ -59,6 +60,14 @@ namespace RentRoom.Tests
             timer.Start();
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
+        }
+
+        /// <summary>Types a full path into a Mono file dialog and presses its Save or Open button.</summary>
+        public static void ChooseFile(Form dialog, string path)
+        {
+            // The file name box is the second plain combo box, after the file type box.
+            dialog.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
+            dialog.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
         }
 
         /// <summary>A licence configuration with a registry path of its own, so each test starts clean.</summary>

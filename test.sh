@@ -15,10 +15,10 @@ rm -f "$saved"
 trap '"$standin" down; rm -f "$saved"' EXIT
 
 # Each run gets a home of its own, so the licence values the tests write to the registry start clean.
-export HOME="$(mktemp -d)" MONO_IOMAP=all
+export HOME="$(mktemp -d)" MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH"
 log="$HOME/tests.log"
 status=0
-timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/RentRoom.Tests.dll -parallel none 2>&1 | tee "$log" || status=$?
+timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/RentRoom.Tests.dll -parallel none 2>&1 | tee "$log" || status=$?
 # The runner's summary as the plain closing line: N passed, N failed.
 grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "$log" | tail -1 |
   awk -F'[:,] *' '{ printf "%d passed, %d failed, %d skipped\n", $2 - $4 - $6 - $8, $4 + $6, $8 }'

@@ -43,8 +43,11 @@ namespace RentRoom.Tests
             return id;
         }
 
+        /// <summary>A contract; the price-rate row that bills and meter readings join is made first if there is none.</summary>
         public static int Contract(int roomId, string tenantId, string rent = "3500", byte[] picture = null)
         {
+            if (Convert.ToInt32(Scalar("SELECT COUNT(*) FROM tbl_PriceRate")) == 0)
+                Saved(RoomRentalCrudService.SavePriceRate(new Dictionary<string, object> { { "WaterRate", "18" }, { "ElectricityRate", "7" } }, false, out string rateError), rateError);
             int id = int.Parse(RoomRentalCrudService.GetNextContractId());
             Saved(RoomRentalCrudService.SaveContract(new Dictionary<string, object>
             {

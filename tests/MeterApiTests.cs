@@ -21,6 +21,8 @@ namespace RentRoom.Tests
             return port;
         }
 
+        public MeterApiTests() => Screen.ForgetClosedMainWindows();
+
         public void Dispose()
         {
             MeterApiHost.Stop();

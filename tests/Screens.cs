@@ -20,14 +20,17 @@ namespace RentRoom.Tests
         {
             RentRoomLicenseConfig.Initialize();
             DatabaseSchemaUpdater.ApplyPendingUpdates();
-            // Main windows of earlier tests are gone; they leave their settings handler behind.
-            typeof(MeterApiSettings).GetField("SettingsChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            ForgetClosedMainWindows();
             MeterApiSettings.Save(false, 9080, "");
             Assert.True(UserAuthentication.Authenticate(user, password, out string message), message);
             var main = new frm_main();
             main.Show();
             return main;
         }
+
+        /// <summary>Main windows of earlier tests are gone, but their settings handler stays subscribed.</summary>
+        public static void ForgetClosedMainWindows() =>
+            typeof(MeterApiSettings).GetField("SettingsChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 
         /// <summary>Clicks a menu item of the main window and returns the screen it opened.</summary>
         public static Screen Open(frm_main main, string menuItem)

@@ -21,7 +21,7 @@ namespace RentRoom.Tests
         /// Runs action on a UI thread of its own while a timer closes each message box (its text is
         /// returned; a question gets answer) and hands every other modal form to onDialog once.
         /// </summary>
-        public static List<string> Run(Action action, Action<Form> onDialog = null, DialogResult answer = DialogResult.Yes)
+        public static List<string> Run(Action action, Action<Form> onDialog = null, Func<string, DialogResult> answer = null)
         {
             var texts = new List<string>();
             Exception error = null;
@@ -37,7 +37,7 @@ namespace RentRoom.Tests
             return texts;
         }
 
-        private static void RunHere(Action action, Action<Form> onDialog, List<string> texts, DialogResult answer)
+        private static void RunHere(Action action, Action<Form> onDialog, List<string> texts, Func<string, DialogResult> answer)
         {
             var handed = new HashSet<Form>();
             var timer = new Timer { Interval = 40 };
@@ -48,9 +48,8 @@ namespace RentRoom.Tests
                     if (f.GetType().Name == "MessageBoxForm")
                     {
                         texts.Add(Get<string>(f, "msgbox_text"));
-                        Console.Error.WriteLine("message box: " + texts[texts.Count - 1]);
                         // Questions get the answer asked for; other boxes are closed.
-                        Button button = Get<Button[]>(f, "buttons")?.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == answer.ToString());
+                        Button button = Get<Button[]>(f, "buttons")?.FirstOrDefault(b => b != null && b.Text.Replace("&", "") == (answer ?? (_ => DialogResult.Yes))(texts[texts.Count - 1]).ToString());
                         if (button != null) button.PerformClick(); else f.Close();
                     }
                     else if (f.Modal && f.Visible && onDialog != null && handed.Add(f))

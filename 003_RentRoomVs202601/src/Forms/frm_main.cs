@@ -14,6 +14,7 @@ namespace RentRoomVs2026_01.Forms
     public partial class frm_main : Form
     {
         private ToolStripStatusLabel lbl_meterApi;
+        private bool _exitConfirmed;
 
         public frm_main()
         {
@@ -736,6 +737,9 @@ namespace RentRoomVs2026_01.Forms
         /// </summary>
         private void frm_main_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Mono's Application.Exit closes this form again, which must not ask again.
+            if (_exitConfirmed)
+                return;
             try
             {
                 if (MessageBox.Show("ต้องการปิดโปรแกรม ใช่หรือไม่?", "STATUS", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
@@ -744,6 +748,7 @@ namespace RentRoomVs2026_01.Forms
                 }
                 else
                 {
+                    _exitConfirmed = true;
                     MeterApiHost.Stop();
                     Application.ExitThread();
                     Application.Exit();

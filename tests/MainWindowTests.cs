@@ -19,9 +19,6 @@ namespace RentRoom.Tests
             Ui.Get<ToolStripMenuItem>(main, "setting_0_ToolStripMenuItem").DropDownItems.OfType<ToolStripMenuItem>()
                 .SelectMany(i => new[] { i }.Concat(i.DropDownItems.OfType<ToolStripMenuItem>())).First(i => i.Text == text);
 
-        private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control c) =>
-            c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(AllButtons));
-
         [Fact]
         public void About_OpenFolder_Logout_AndExitAskFirst()
         {
@@ -74,7 +71,7 @@ namespace RentRoom.Tests
             }, dialog =>
             {
                 Ui.Get<TextBox>(dialog, "_txtBusinessName").Text = "หอพักสุขใจ";
-                AllButtons(dialog).First(b => b.Text == "บันทึก").PerformClick();
+                Ui.AllButtons(dialog).First(b => b.Text == "บันทึก").PerformClick();
                 dialog.Close();
             });
             Assert.Equal("บันทึกข้อมูลเรียบร้อย...", shown[2]);

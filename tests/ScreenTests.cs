@@ -139,7 +139,7 @@ namespace RentRoom.Tests
                 s.Set("Contract_Number", "CT-" + id).Set("Date_Contact", DateTime.Today).Set("Room_ID", room).Set("Ten_ID", tenant).Set("RentalAmount", "4500");
                 s.Click("btnSave");
                 s.Select("Contract_ID", id);
-                Button Doc(string text) => AllButtons(s.Form).First(b => b.Text == text);
+                Button Doc(string text) => Ui.AllButtons(s.Form).First(b => b.Text == text);
                 Doc("สร้างเอกสารสัญญา").PerformClick();
                 Doc("บันทึกสัญญาเป็นรูป").PerformClick();
                 Assert.NotNull(s.Editor("Contract_picture").Tag);
@@ -150,9 +150,6 @@ namespace RentRoom.Tests
             Assert.Equal(new[] { "ReportPreview:1" }, dialogs);
             Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว", "สร้างภาพสัญญาแล้ว — กด \"บันทึก\" เพื่อเก็บในระบบ", "บันทึกข้อมูลเรียบร้อยแล้ว" }, shown);
         }
-
-        private static System.Collections.Generic.IEnumerable<Button> AllButtons(Control c) =>
-            c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(AllButtons));
 
         [Fact]
         public void Bills_AutoFillFromTheRoom_EstimateFollows_FilterAndPrint()

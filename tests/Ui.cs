@@ -61,6 +61,9 @@ namespace RentRoom.Tests
             finally { timer.Stop(); timer.Dispose(); }
         }
 
+        public static IEnumerable<Button> AllButtons(Control c) =>
+            c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(AllButtons));
+
         /// <summary>Types a full path into a Mono file dialog and presses its Save or Open button.</summary>
         public static void ChooseFile(Form dialog, string path)
         {

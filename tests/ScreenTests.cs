@@ -32,9 +32,10 @@ namespace RentRoom.Tests
                 Assert.False(s.Editor("Room_TypeID").Enabled, "id locked on edit");
                 s.Set("Room_TypeName", "ห้องพัดลม " + id);
                 s.Click("btnSave");
-                Assert.True(s.Has("Room_TypeName", "ห้องพัดลม " + id) || s.View.Count == 0);
+                Assert.Equal(0, s.View.Count);
 
                 Ui.Get<TextBox>(s.Form, "txtSearch").Text = "";
+                Assert.True(s.Has("Room_TypeName", "ห้องพัดลม " + id));
                 s.Select("Room_TypeID", id);
                 s.Click("btnDelete");
                 Assert.False(s.Has("Room_TypeID", id), "deleted");

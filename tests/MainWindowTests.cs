@@ -115,14 +115,17 @@ namespace RentRoom.Tests
         }
 
         [Fact]
-        public void BillReports_InvoiceSummaryAndIncome_InThePreview()
+        public void BillReports_InvoiceSummaryAndIncome_InThePreview_WithTotalsFromTheData()
         {
             var previews = new System.Collections.Generic.List<string>();
+            var texts = new System.Collections.Generic.List<string[]>();
+            int bill = 0;
             Ui.Run(() =>
             {
                 int room = Data.Room(Data.RoomType());
                 Data.Contract(room, Data.Tenant());
                 MeterReadingService.SyncMeterReadings(new[] { new RentRoomVs2026_01.Api.Models.MeterReadingDto { RoomId = room, YearMonth = "2026-06", WaterMeter = 5, ElectricMeter = 9 } });
+                bill = Convert.ToInt32(Data.Scalar("SELECT AID FROM tbl_Process WHERE YearMonth = '2026-06' AND Room_ID = " + room));
                 frm_main main = Screen.Main();
                 foreach (string report in new[] { "rpt_bill1_ToolStripMenuItem", "rpt_bill2_ToolStripMenuItem", "rpt_bill3_ToolStripMenuItem" })
                     Ui.Get<ToolStripMenuItem>(main, report).PerformClick();
@@ -132,14 +135,27 @@ namespace RentRoom.Tests
                 previews.Add(dialog.Name + " " + dialog.Text);
                 if (dialog is frm_BillReportParam)
                 {
-                    Ui.Get<ComboBox>(dialog, "cmbYearMonth").SelectedItem = Ui.Get<ComboBox>(dialog, "cmbYearMonth").Items.Cast<object>()
-                        .First(i => (i as System.Data.DataRowView)?[0]?.ToString() == "2026-06" || i.ToString() == "2026-06");
+                    Ui.Get<ComboBox>(dialog, "cmbYearMonth").SelectedItem = "2026-06";
+                    ComboBox bills = Ui.Get<ComboBox>(dialog, "cmbBill");
+                    if (bills != null) bills.SelectedValue = bill;
                     Ui.Get<Button>(dialog, "btnOK").PerformClick();
                 }
-                else dialog.Close();
+                else
+                {
+                    texts.Add(dialog.Controls[0].Controls.OfType<PictureBox>().SelectMany(p => ((FastReport.ReportPage)p.Tag).ReportTitle.Objects)
+                        .OfType<FastReport.TextObject>().Select(t => t.Text).ToArray());
+                    dialog.Close();
+                }
             });
             Assert.Equal(new[] { "เลือกบิลที่ต้องการพิมพ์", "ReportPreview", "เลือกงวดบิล", "ReportPreview", "ReportPreview" },
                 previews.Select(p => p.StartsWith("ReportPreview") ? "ReportPreview" : p.Substring(p.IndexOf(' ') + 1)));
+            string Money(string sql) => Convert.ToDecimal(Data.Scalar(sql)).ToString("N2");
+            string After(string[] page, string label, int cell) => page[Array.IndexOf(page, label) + cell];
+            Assert.Equal(Money("SELECT TotalAmount_net FROM tbl_Process WHERE AID = " + bill), After(texts[0], "ยอดรวมสุทธิ", 1));
+            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE YearMonth = '2026-06'"), After(texts[1], "รวมทั้งหมด", 5));
+            Assert.Equal(Money("SELECT SUM(RentalAmount) FROM tbl_Process WHERE YearMonth = '2026-06'"), After(texts[1], "รวมทั้งหมด", 1));
+            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process"), After(texts[2], "รวม", 5));
+            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE PaymentStatus IS NULL OR PaymentStatus <> 'ชำระแล้ว'"), After(texts[2], "รวม", 7));
         }
 
         [Fact]

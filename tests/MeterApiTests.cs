@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -54,6 +55,42 @@ namespace RentRoom.Tests
             again.Stop();
             MeterApiHost.Start();
             Assert.True(MeterApiHost.IsRunning);
+        }
+
+        [Fact]
+        public void MobilePage_InABrowser_ListsTheRoomsAndSendsTheReadings()
+        {
+            int room = Data.Room(Data.RoomType());
+            string tenant = Data.Tenant();
+            Data.Contract(room, tenant);
+            int port = FreePort();
+            MeterApiSettings.Save(true, port, "127.0.0.1");
+            MeterApiHost.Start();
+
+            string shown = Browser.Evaluate(MeterApiHost.MobilePageUrl, @"
+                new Promise(function (done) {
+                  var wait = setInterval(function () {
+                    var div = document.querySelector('[data-room-id=""" + room + @"""]');
+                    if (!div) return;
+                    clearInterval(wait);
+                    var listed = div.querySelector('.tenant').textContent;
+                    div.querySelector('.water').value = '12';
+                    div.querySelector('.electric').value = '34';
+                    document.getElementById('send').click();
+                    var sent = setInterval(function () {
+                      if (statusText.textContent === 'กำลังส่ง...') return;
+                      clearInterval(sent);
+                      done([listed, monthInput.value, div.querySelector('.msg').textContent].join('|'));
+                    }, 50);
+                  }, 50);
+                })");
+
+            string[] parts = shown.Split('|');
+            Assert.True(parts.Length == 3, shown);
+            Assert.Equal("ผู้เช่า " + tenant, parts[0]);
+            Assert.Equal("ห้อง " + room + ": บันทึกมิเตอร์งวด " + parts[1] + " สำเร็จ", parts[2]);
+            Assert.Equal(new[] { 12, 34 }, new[] { "CurrentWaterMeterReading", "CurrentElectricMeterReading" }.Select(c =>
+                Convert.ToInt32(Data.Scalar("SELECT " + c + " FROM tbl_Process WHERE YearMonth = '" + parts[1] + "' AND Room_ID = " + room))));
         }
 
         [Fact]

@@ -153,9 +153,11 @@ namespace RentRoom.Tests
         }
 
         [Fact]
-        public void Bills_AutoFillFromTheRoom_EstimateFollows_FilterAndPrint()
+        public void Bills_AutoFillFromTheRoom_EstimateFollows_FilterExportAndPrint()
         {
             var dialogs = new System.Collections.Generic.List<string>();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xls");
+            int onScreen = 0;
             var shown = Ui.Run(() =>
             {
                 int room = Data.Room(Data.RoomType());
@@ -174,13 +176,19 @@ namespace RentRoom.Tests
                 Ui.Get<ComboBox>(s.Form, "cmbFilter2").SelectedValue = "2026-04";
                 Assert.True(s.View.Count >= 1);
                 Assert.True(s.View.Cast<System.Data.DataRowView>().All(r => (string)r["YearMonth"] == "2026-04"));
+                s.Click("btnExportExcel");
+                onScreen = s.View.Count;
+                s.Click("btnExportPdf");
                 DataGridViewRow row = s.Grid.Rows.Cast<DataGridViewRow>().First(r => Convert.ToInt32(r.Cells["Room_ID"].Value) == room);
                 typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                     .Invoke(s.Grid, new object[] { new DataGridViewCellEventArgs(s.Grid.Columns["_PrintBill"].Index, row.Index) });
                 main.Dispose();
-            }, dialog => { dialogs.Add(dialog.Name); dialog.Close(); });
+            }, dialog => { if (dialog.Controls.OfType<Button>().Any(b => b.Text == "Save")) Ui.ChooseFile(dialog, file); else { dialogs.Add(dialog.Name); dialog.Close(); } });
             Assert.Equal(new[] { "ReportPreview" }, dialogs);
-            Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว" }, shown);
+            Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว", "ส่งออก Excel สำเร็จ", "ไม่พบเครื่องพิมพ์ Microsoft Print to PDF ในเครื่องนี้" }, shown);
+            string html = System.IO.File.ReadAllText(file, System.Text.Encoding.UTF8);
+            Assert.Equal(onScreen + 1, html.Split(new[] { "<tr" }, StringSplitOptions.None).Length - 1);
+            Assert.Contains("<td>2026-04</td>", html);
         }
 
         [Fact]

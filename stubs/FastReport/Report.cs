@@ -141,14 +141,14 @@ namespace FastReport
     {
         public List<ReportPage> Pages { get; } = new List<ReportPage>();
 
-        /// <summary>Opens a modal preview window with every page drawn one under another.</summary>
+        /// <summary>Opens a modal preview window with every page drawn one under another (each picture's Tag is its page).</summary>
         public void Show()
         {
             using (var form = new Form { Text = "Preview", Name = "ReportPreview", Size = new Size(1000, 800), StartPosition = FormStartPosition.CenterScreen })
             {
                 var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, BackColor = Color.DimGray };
                 foreach (ReportPage page in Pages)
-                    panel.Controls.Add(new PictureBox { Image = page.Render(), SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(12) });
+                    panel.Controls.Add(new PictureBox { Image = page.Render(), Tag = page, SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(12) });
                 form.Controls.Add(panel);
                 form.ShowDialog();
             }

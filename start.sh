@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 dotnet build RentRoom.sln -c Release -nologo -v q >/dev/null
 stubs/SqlServerStandIn/service.sh up
 trap 'stubs/SqlServerStandIn/service.sh down' EXIT
-export MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH"
+export MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH" FONTCONFIG_FILE="$PWD/stubs/fonts/fonts.conf"
 app=003_RentRoomVs202601/bin/Release/net48/RentRoomVs2026_01.exe
 if [ -n "${DISPLAY:-}" ]; then
   mono "$app"

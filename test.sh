@@ -15,7 +15,7 @@ rm -f "$saved"
 trap '"$standin" down; rm -f "$saved"' EXIT
 
 # Each run gets a home of its own, so the licence values the tests write to the registry start clean.
-export HOME="$(mktemp -d)" MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH"
+export HOME="$(mktemp -d)" MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH" FONTCONFIG_FILE="$PWD/stubs/fonts/fonts.conf"
 log="$HOME/tests.log"
 status=0
 timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Release/net48/RentRoom.Tests.dll -parallel none 2>&1 | tee "$log" || status=$?

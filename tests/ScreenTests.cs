@@ -176,6 +176,8 @@ namespace RentRoom.Tests
                 Ui.Get<ComboBox>(s.Form, "cmbFilter2").SelectedValue = "2026-04";
                 Assert.True(s.View.Count >= 1);
                 Assert.True(s.View.Cast<System.Data.DataRowView>().All(r => (string)r["YearMonth"] == "2026-04"));
+                s.Select("Room_ID", room);
+                Assert.EndsWith("ยอดสุทธิ: 4,980.00 บาท", Ui.Get<Label>(s.Form, "lblSummary").Text);
                 s.Click("btnExportExcel");
                 onScreen = s.View.Count;
                 s.Click("btnExportPdf");

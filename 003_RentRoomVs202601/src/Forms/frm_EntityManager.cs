@@ -1460,6 +1460,9 @@ namespace RentRoomVs2026_01.Forms
                 // in BuildLayout. Delete also needs the form's AllowDelete setting.
                 btnSave.Enabled = Program.User_Level == "ADMIN" || Program.User_CanSave;
                 btnDelete.Enabled = _config.AllowDelete && (Program.User_Level == "ADMIN" || Program.User_CanDelete);
+                // The summary follows the loaded row; FieldChangedHandler stays quiet so it does not
+                // overwrite the row's values.
+                UpdateSummary();
             }
 
             private void ClearEditor()

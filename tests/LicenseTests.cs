@@ -127,11 +127,22 @@ namespace RentRoom.Tests
         }
 
         [Fact]
-        public void RegisterForm_RefusesBlankAndWrongKeys_TrialButtonStartsTrial()
+        public void RegisterForm_CopiesAndShowsTheMachineId_RefusesBlankAndWrongKeys_TrialButtonStartsTrial()
         {
             using (var f = new frm_register())
             {
                 f.Show();
+                string machineId = Ui.Get<TextBox>(f, "txc_machineId").Text, copied = null, qr = null;
+                var copiedShown = Ui.Run(() =>
+                {
+                    Ui.Get<Button>(f, "bt_copy").PerformClick();
+                    copied = Clipboard.GetText();
+                    Ui.Get<Button>(f, "bt_qr").PerformClick();
+                }, q => { qr = Ui.Get<Label>(q, "lbl_value").Text + (Ui.Get<PictureBox>(q, "pic_qr").Image != null ? " +image" : ""); q.Close(); });
+                Assert.Equal(new[] { "คัดลอก Machine ID แล้ว" }, copiedShown);
+                Assert.Equal(machineId, copied);
+                Assert.Equal(machineId + " +image", qr);
+
                 var status = Ui.Get<Label>(f, "lbl_status");
                 Ui.Get<Button>(f, "bt_register").PerformClick();
                 Assert.Equal("กรุณากรอก License Key", status.Text);

@@ -165,7 +165,7 @@ namespace RentRoom.Tests
             var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             probe.Start(); port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
             int room = 0;
-            string status = null;
+            string status = null, copied = null;
             var shown = Ui.Run(() =>
             {
                 room = Data.Room(Data.RoomType());
@@ -181,11 +181,14 @@ namespace RentRoom.Tests
                 Ui.Get<CheckBox>(dialog, "_chkEnabled").Checked = true;
                 Ui.Get<NumericUpDown>(dialog, "_numPort").Value = port;
                 Ui.Get<Button>(dialog, "_btnSave").PerformClick();
+                Ui.Get<Button>(dialog, "_btnCopyUrl").PerformClick();
+                copied = Clipboard.GetText();
                 dialog.Close();
             });
             try
             {
-                Assert.Equal("บันทึกการตั้งค่าแล้ว", shown[0]);
+                Assert.Equal(new[] { "บันทึกการตั้งค่าแล้ว", "คัดลอก URL แล้ว" }, shown.Take(2));
+                Assert.Equal(MeterApiHost.MobilePageUrl, copied);
                 Assert.StartsWith("Sync มิเตอร์: เปิด — ", status);
                 using (var http = new HttpClient())
                 {

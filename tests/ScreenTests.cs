@@ -18,6 +18,8 @@ namespace RentRoom.Tests
                 frm_main main = Screen.Main();
                 Screen s = Screen.Open(main, "data_2_ToolStripMenuItem");
                 Assert.Equal("frm_RoomTypeEntityManager", s.Form.Name);
+                Ui.Get<ToolStripItem>(main, "data_2_toolStripButton1").PerformClick();
+                Assert.Single(main.MdiChildren, f => f.Name == s.Form.Name);
                 string id = s.NextId("Room_TypeID");
                 s.Set("Room_TypeName", "ห้องแอร์ " + id).Set("Room_Description", "มีแอร์");
                 s.Click("btnSave");

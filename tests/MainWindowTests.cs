@@ -20,6 +20,33 @@ namespace RentRoom.Tests
                 .SelectMany(i => new[] { i }.Concat(i.DropDownItems.OfType<ToolStripMenuItem>())).First(i => i.Text == text);
 
         [Fact]
+        public void LoginWindow_ListsTheUsers_WarnsOnAWrongPassword_AndLetsTheRightOneIn()
+        {
+            string[] users = null;
+            DialogResult result = DialogResult.None;
+            var shown = Ui.Run(() =>
+            {
+                Screen.Main().Dispose();
+                UserAuthentication.Logout();
+                using (var login = new frm_login())
+                {
+                    login.Show();
+                    users = Ui.Get<ComboBox>(login, "cmb_username").Items.Cast<string>().ToArray();
+                    Ui.Get<ComboBox>(login, "cmb_username").Text = "admin";
+                    Ui.Get<TextBox>(login, "txc_password").Text = "wrong";
+                    Ui.Get<Button>(login, "bt_login").PerformClick();
+                    Ui.Get<TextBox>(login, "txc_password").Text = "admin";
+                    Ui.Get<Button>(login, "bt_login").PerformClick();
+                    result = login.DialogResult;
+                }
+            });
+            Assert.Contains("admin", users);
+            Assert.Equal(new[] { "ชื่อผู้ใช้หรือรหัสผ่านไม่ถูกต้อง" }, shown);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal("ADMIN", Program.User_Level);
+        }
+
+        [Fact]
         public void About_OpenFolder_Logout_AndExitAskFirst()
         {
             frm_main main = null;

@@ -9,6 +9,9 @@ namespace RentRoom.Tests
     /// <summary>Rows made through the program's own services, each with new ids, for the database tests.</summary>
     public static class Data
     {
+        /// <summary>The program brings the schema up to date at its start (the contract picture column among it) before any row is made.</summary>
+        static Data() => DatabaseSchemaUpdater.ApplyPendingUpdates();
+
         public static object Scalar(string sql) => DbHelper.GetDataTable(sql).Rows[0][0];
 
 

@@ -152,7 +152,7 @@ namespace SqlServerStandIn
                     var name = Regex.Match(pg.MessageText, "\"(.*)\"");
                     return (208, "Invalid object name '" + (name.Success ? name.Groups[1].Value : "") + "'.");
                 case "42703":
-                    var col = Regex.Match(pg.MessageText, "column \"?([^\" ]+)\"? does not exist");
+                    var col = Regex.Match(pg.MessageText, "column \"?([^\" ]+)\"?( of relation \"[^\"]*\")? does not exist");
                     return (207, "Invalid column name '" + (col.Success ? col.Groups[1].Value : "") + "'.");
                 case "22P02":
                 case "22007":

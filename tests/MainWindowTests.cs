@@ -188,9 +188,7 @@ namespace RentRoom.Tests
         [Fact]
         public void MeterSync_SettingsRestartAndTheApiForPhones()
         {
-            int port = 0;
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start(); port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+            int port = MeterApiTests.FreePort();
             int room = 0;
             string status = null, copied = null;
             var shown = Ui.Run(() =>

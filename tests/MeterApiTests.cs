@@ -13,7 +13,7 @@ namespace RentRoom.Tests
 {
     public class MeterApiTests : IDisposable
     {
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

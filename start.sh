@@ -1,11 +1,13 @@
 #!/usr/bin/env bash
 # Builds and starts the program under Mono (under Xvfb when there is no display), with the SQL
-# Server stand-in over PostgreSQL running for as long as the program does.
+# Server stand-in over PostgreSQL and the QR service stand-in running for as long as the program
+# does.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build RentRoom.sln -c Release -nologo -v q >/dev/null
 stubs/SqlServerStandIn/service.sh up
-trap 'stubs/SqlServerStandIn/service.sh down' EXIT
+stubs/QrService/service.sh up
+trap 'stubs/QrService/service.sh down; stubs/SqlServerStandIn/service.sh down' EXIT
 export MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH" FONTCONFIG_FILE="$PWD/stubs/fonts/fonts.conf"
 app=003_RentRoomVs202601/bin/Release/net48/RentRoomVs2026_01.exe
 if [ -n "${DISPLAY:-}" ]; then

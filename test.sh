@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds everything and runs every test under Mono and Xvfb, against the SQL Server stand-in over
-# PostgreSQL; exits non-zero when a build or a test fails.
+# PostgreSQL and the QR service stand-in; exits non-zero when a build or a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build RentRoom.sln -c Release -nologo -v q -clp:ErrorsOnly
@@ -10,9 +10,10 @@ runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 standin=stubs/SqlServerStandIn/service.sh
 saved=/usr/share/RentRoom2026/ConnectDB.config
 "$standin" up
+stubs/QrService/service.sh up
 runuser -u postgres -- psql -qc "DROP DATABASE IF EXISTS roomrentaldb_test WITH (FORCE)" >/dev/null
 rm -f "$saved"
-trap '"$standin" down; rm -f "$saved"' EXIT
+trap 'stubs/QrService/service.sh down; "$standin" down; rm -f "$saved"' EXIT
 
 # Each run gets a home of its own, so the licence values the tests write to the registry start clean.
 export HOME="$(mktemp -d)" MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH" FONTCONFIG_FILE="$PWD/stubs/fonts/fonts.conf"

@@ -190,7 +190,7 @@ namespace RentRoom.Tests
         {
             int port = MeterApiTests.FreePort();
             int room = 0;
-            string status = null, copied = null;
+            string status = null, copied = null, qr = null;
             var shown = Ui.Run(() =>
             {
                 room = Data.Room(Data.RoomType());
@@ -208,12 +208,15 @@ namespace RentRoom.Tests
                 Ui.Get<Button>(dialog, "_btnSave").PerformClick();
                 Ui.Get<Button>(dialog, "_btnCopyUrl").PerformClick();
                 copied = Clipboard.GetText();
+                if (Ui.Get<PictureBox>(dialog, "_picQr").Image is System.Drawing.Bitmap image)
+                    qr = image.Width + "x" + image.Height + " " + new ZXing.BarcodeReader().Decode(image)?.Text;
                 dialog.Close();
             });
             try
             {
                 Assert.Equal(new[] { "บันทึกการตั้งค่าแล้ว", "คัดลอก URL แล้ว" }, shown.Take(2));
                 Assert.Equal(MeterApiHost.MobilePageUrl, copied);
+                Assert.Equal("240x240 " + copied, qr);
                 Assert.StartsWith("Sync มิเตอร์: เปิด — ", status);
                 using (var http = new HttpClient())
                 {

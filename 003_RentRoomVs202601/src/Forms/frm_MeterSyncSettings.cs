@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -489,9 +490,10 @@ namespace RentRoomVs2026_01.Forms
             try
             {
                 // The URL is escaped so its own query characters stay inside the data parameter.
-                // The image is fetched synchronously from a public QR service over the internet,
-                // which blocks the UI while it loads.
-                string qrUrl = "https://api.qrserver.com/v1/create-qr-code/?size=240x240&data=" + Uri.EscapeDataString(url);
+                // The image is fetched synchronously from the QR service that App.config's
+                // QrServiceUrl names (the public one when it names none), which blocks the UI
+                // while it loads.
+                string qrUrl = (ConfigurationManager.AppSettings["QrServiceUrl"] ?? "https://api.qrserver.com/v1/create-qr-code/") + "?size=240x240&data=" + Uri.EscapeDataString(url);
                 _picQr.Load(qrUrl);
             }
             catch

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using RentRoomVs2026_01;
 using Xunit;
 
@@ -9,11 +10,21 @@ namespace RentRoom.Tests
     /// <summary>Rows made through the program's own services, each with new ids, for the database tests.</summary>
     public static class Data
     {
-        /// <summary>The program brings the schema up to date at its start (the contract picture column among it) before any row is made.</summary>
-        static Data() => DatabaseSchemaUpdater.ApplyPendingUpdates();
+        /// <summary>Rows are made after the program's start: the licence check, then the schema update (the contract picture column among it).</summary>
+        static Data() => Screen.ProgramStart();
 
-        public static object Scalar(string sql) => DbHelper.GetDataTable(sql).Rows[0][0];
-
+        /// <summary>The first value that sql reads; values stand in it as @p0, @p1 and so on.</summary>
+        public static object Scalar(string sql, params object[] values)
+        {
+            using (SqlConnection conn = DbHelper.GetConnection())
+            using (var cmd = new SqlCommand(sql, conn))
+            {
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                conn.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
 
         public static void Saved(bool ok, string error) => Assert.True(ok, error);
 
@@ -59,7 +70,7 @@ namespace RentRoom.Tests
                 { "ElectricityRate", "7" }, { "DepositeAmount", "7000" }, { "Day_of_pay", "5" }, { "Contract_Status", "เข้าแล้ว" },
                 { "Contract_picture", picture }
             }, false, out string e), e);
-            return Convert.ToInt32(Scalar("SELECT AID FROM tbl_Contracts WHERE Contract_ID = " + id));
+            return Convert.ToInt32(Scalar("SELECT AID FROM tbl_Contracts WHERE Contract_ID = @p0", id));
         }
 
         public static DataRow Row(DataTable table, string column, object value)

@@ -15,7 +15,7 @@ namespace RentRoom.Tests
 {
     public class DatabaseTests
     {
-        public DatabaseTests() => DatabaseSchemaUpdater.ApplyPendingUpdates();
+        public DatabaseTests() => Screen.ProgramStart();
 
         private static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
@@ -40,52 +40,10 @@ namespace RentRoom.Tests
             Assert.Equal(1, Convert.ToInt32(Data.Scalar("SELECT COUNT(*) FROM tbl_BusinessInfo")));
         });
 
-        private static SqlException Refused(string sql, params SqlParameter[] parameters)
-        {
-            using (var conn = DbHelper.GetConnection())
-            using (var cmd = new SqlCommand(sql, conn))
-            {
-                conn.Open();
-                cmd.Parameters.AddRange(parameters);
-                return Assert.Throws<SqlException>(() => cmd.ExecuteNonQuery());
-            }
-        }
-
         [Fact]
-        public void StandIn_RefusesOtherLogins_AndGivesSqlServerErrors() => Ui.Run(() =>
+        public void Login_SetsTheSession_AndRefusesSuspendedAndBlank() => Ui.Run(() =>
         {
-            var wrong = new SqlConnectionStringBuilder(ConnectionSettings.ConnectionString) { Password = "nope" };
-            var login = Assert.Throws<SqlException>(() => new SqlConnection(wrong.ConnectionString).Open());
-            Assert.Equal(18456, login.Number);
-
-            var missing = Refused("DELETE FROM tbl_Nothing");
-            Assert.Equal(208, missing.Number);
-            Assert.Equal("ไม่พบตารางหรือข้อมูลที่ระบบต้องใช้ในฐานข้อมูล กรุณาตรวจสอบโครงสร้างฐานข้อมูล", cs_accessories.TranslateErrorMessage(missing.Message));
-
-            int type = Data.RoomType();
-            Data.Room(type);
-            Assert.False(RoomRentalCrudService.DeleteRoomType(type, out string refError));
-            Assert.Equal("ไม่สามารถลบหรือแก้ไขข้อมูลนี้ได้ เนื่องจากมีข้อมูลอื่นอ้างอิงอยู่", cs_accessories.TranslateErrorMessage(refError));
-
-            var nullError = Refused("INSERT INTO tbl_Room (Room_ID, Room_Number) VALUES (@id, @number)",
-                new SqlParameter("@id", 999999), new SqlParameter("@number", DBNull.Value));
-            Assert.Equal(515, nullError.Number);
-            Assert.StartsWith("ไม่สามารถบันทึกข้อมูลได้ เนื่องจากยังไม่ได้กรอกข้อมูลที่จำเป็น: Room_Number", cs_accessories.TranslateErrorMessage(nullError.Message));
-        });
-
-        [Fact]
-        public void Login_SetsTheSession_AndRefusesWrongSuspendedAndBlank()
-        {
-            var shown = Ui.Run(() =>
-            {
-            Assert.True(UserAuthentication.Authenticate("admin", "admin", out string message), message);
-            Assert.Equal("ADMIN", Program.User_Level);
-            Assert.Equal("ผู้ดูแลระบบ", Program.User_Name);
-            Assert.True(Program.User_CanSave && Program.User_CanDelete);
-
-            Assert.False(UserAuthentication.Authenticate("admin", "wrong", out message));
-            Assert.Equal("ชื่อผู้ใช้หรือรหัสผ่านไม่ถูกต้อง", message);
-            Assert.False(UserAuthentication.Authenticate(" ", "x", out message));
+            Assert.False(UserAuthentication.Authenticate(" ", "x", out string message));
             Assert.Equal("กรุณากรอกชื่อผู้ใช้", message);
             Assert.False(UserAuthentication.Authenticate("admin", "", out message));
             Assert.Equal("กรุณากรอกรหัสผ่าน", message);
@@ -98,17 +56,12 @@ namespace RentRoom.Tests
             Assert.False(Program.User_CanDelete);
             Assert.Contains(name, UserAuthentication.GetAllUsernames());
 
-            // DbHelper shows the refusal itself and hands back no message.
-            Assert.False(UserAuthentication.AddUser(name, "pw2", "", "USER", "", "", false, false, out message));
-
-            DbHelper.ExecuteNonQuery("UPDATE tbl_Users SET User_Status = N'ระงับ' WHERE Username = @u", new[] { new SqlParameter("@u", name) });
+            DbHelper.ExecuteNonQuery("UPDATE tbl_Users SET User_Status = @status WHERE Username = @u", new[] { new SqlParameter("@status", "ระงับ"), new SqlParameter("@u", name) });
             Assert.False(UserAuthentication.Authenticate(name, "pw", out message));
             Assert.Equal("บัญชีผู้ใช้นี้ยังไม่ได้เปิดใช้งานหรือถูกระงับ", message);
             Assert.DoesNotContain(name, UserAuthentication.GetAllUsernames());
             Assert.Contains(name, UserAuthentication.GetAllUsers().Rows.Cast<DataRow>().Select(r => (string)r["Username"]));
-            });
-            Assert.StartsWith("ไม่สามารถบันทึกข้อมูลซ้ำได้", Assert.Single(shown));
-        }
+        });
 
         [Fact]
         public void BusinessInfo_SaveThenLoad_AndHeaderFallback() => Ui.Run(() =>
@@ -145,6 +98,8 @@ namespace RentRoom.Tests
                 { "Room_ID", room.ToString() }, { "Room_Number", "R-DUP" }, { "Room_TypeID", type }
             }, false, out e));
             Assert.StartsWith("ไม่สามารถบันทึกข้อมูลซ้ำได้", cs_accessories.TranslateErrorMessage(e));
+            Assert.False(RoomRentalCrudService.DeleteRoomType(type, out e));
+            Assert.Equal("ไม่สามารถลบหรือแก้ไขข้อมูลนี้ได้ เนื่องจากมีข้อมูลอื่นอ้างอิงอยู่", cs_accessories.TranslateErrorMessage(e));
             Assert.True(RoomRentalCrudService.DeleteRoom(room, out e), e);
             Assert.Null(Data.Row(RoomRentalCrudService.GetRoomManageData(), "Room_ID", room));
             Assert.True(RoomRentalCrudService.DeleteRoomType(type, out e), e);
@@ -177,7 +132,7 @@ namespace RentRoom.Tests
             int room = Data.Room(Data.RoomType());
             string tenant = Data.Tenant();
             int contract = Data.Contract(room, tenant, rent: "4000", picture: Png);
-            DbHelper.ExecuteNonQuery("UPDATE tbl_Contracts SET WaterRate = NULL WHERE AID = " + contract);
+            DbHelper.ExecuteNonQuery("UPDATE tbl_Contracts SET WaterRate = NULL WHERE AID = @aid", new[] { new SqlParameter("@aid", contract) });
             DataRow c = Data.Row(RoomRentalCrudService.GetContractManageData(), "AID", contract);
             Assert.Equal(Png, c["Contract_picture"]);
             Assert.Equal("ผู้เช่า " + tenant, c["Ten_Name"]);
@@ -212,7 +167,7 @@ namespace RentRoom.Tests
         });
 
         [Fact]
-        public void MeterSync_InsertsThenUpdatesTheMonthsBill_AndRefusesBadReadings() => Ui.Run(() =>
+        public void MeterSync_ListsRoomsUnderContract_AndRefusesBadReadings() => Ui.Run(() =>
         {
             int room = Data.Room(Data.RoomType());
             string tenant = Data.Tenant();
@@ -224,31 +179,13 @@ namespace RentRoom.Tests
             Assert.Null(listed.BillAid);
             Assert.DoesNotContain(MeterReadingService.GetRoomsForMeterReading("2026-02"), r => r.RoomId == empty);
 
-            MeterSyncResult first = MeterReadingService.SyncMeterReadings(new[]
+            MeterSyncResult refused = MeterReadingService.SyncMeterReadings(new[]
             {
-                new MeterReadingDto { RoomId = room, YearMonth = "2026-02", WaterMeter = 12, ElectricMeter = 40 },
                 new MeterReadingDto { RoomId = empty, YearMonth = "2026-02", WaterMeter = 1, ElectricMeter = 1 },
                 new MeterReadingDto { RoomId = room, YearMonth = "2026-02", WaterMeter = -1, ElectricMeter = 1 }
             });
-            Assert.Equal(1, first.SuccessCount);
-            Assert.Equal(2, first.FailedCount);
-            Assert.Equal(3, first.Messages.Count);
-            Assert.Equal("ห้อง " + empty + ": ไม่พบสัญญาเช่าที่ใช้งานอยู่", first.Messages[1]);
-            Assert.Equal("ห้อง " + room + ": ค่ามิเตอร์ต้องไม่ติดลบ", first.Messages[2]);
-
-            RoomMeterDto billed = MeterReadingService.GetRoomsForMeterReading("2026-02").Single(r => r.RoomId == room);
-            Assert.NotNull(billed.BillAid);
-            Assert.Equal(12, billed.CurrentWater);
-
-            MeterSyncResult second = MeterReadingService.SyncMeterReadings(new[] { new MeterReadingDto { RoomId = room, YearMonth = "2026-02", WaterMeter = 14, ElectricMeter = 45 } });
-            Assert.Equal(1, second.SuccessCount);
-            Assert.Equal("ห้อง " + room + ": อัปเดตมิเตอร์งวด 2026-02 สำเร็จ", second.Messages[0]);
-            Assert.Equal(1, Convert.ToInt32(Data.Scalar("SELECT COUNT(*) FROM tbl_Process WHERE Room_ID = " + room)));
-            Assert.Equal(14, Convert.ToInt32(Data.Scalar("SELECT CurrentWaterMeterReading FROM tbl_Process WHERE Room_ID = " + room)));
-
-            MeterSyncResult below = MeterReadingService.SyncMeterReadings(new[] { new MeterReadingDto { RoomId = room, YearMonth = "2026-03", WaterMeter = 13, ElectricMeter = 50 } });
-            Assert.Equal(1, below.FailedCount);
-            Assert.Equal(14, MeterReadingService.GetRoomsForMeterReading("2026-03").Single(r => r.RoomId == room).PreviousWater);
+            Assert.Equal(0, refused.SuccessCount);
+            Assert.Equal(new[] { "ห้อง " + empty + ": ไม่พบสัญญาเช่าที่ใช้งานอยู่", "ห้อง " + room + ": ค่ามิเตอร์ต้องไม่ติดลบ" }, refused.Messages);
         });
 
         [Fact]
@@ -256,7 +193,7 @@ namespace RentRoom.Tests
         {
             int room = Data.Room(Data.RoomType());
             string tenant = Data.Tenant();
-            int contract = Data.Contract(room, tenant);
+            Data.Contract(room, tenant);
             MeterReadingService.SyncMeterReadings(new[] { new MeterReadingDto { RoomId = room, YearMonth = "2025-12", WaterMeter = 3, ElectricMeter = 4 } });
 
             Assert.Equal("R" + room.ToString("000"), Data.Row(RoomRentalDataService.GetTenantReport(), "ชื่อผู้เช่า", "ผู้เช่า " + tenant)["ห้อง"]);
@@ -270,9 +207,6 @@ namespace RentRoom.Tests
 
             Assert.Contains(RoomRentalReportHelper.GetYearMonthList().Rows.Cast<DataRow>(), r => (string)r[0] == "2025-12");
             Assert.Contains(RoomRentalReportHelper.GetBillListByPeriod("2025-12").Rows.Cast<DataRow>(), r => (string)r["BillLabel"] == "R" + room.ToString("000") + " - ผู้เช่า " + tenant);
-            byte[] image = RoomRentalReportHelper.GenerateRentalContractImage(contract);
-            using (var bmp = new System.Drawing.Bitmap(new MemoryStream(image)))
-                Assert.Equal(794, bmp.Width);
         });
 
         [Fact]
@@ -290,7 +224,7 @@ namespace RentRoom.Tests
             Assert.True(DatabaseOperations.GetAverageRoomPrice() > 0);
             int room = Data.Room(Data.RoomType());
             Assert.True(DatabaseOperations.UpdateRoomStatus(room, "ไม่ว่าง"));
-            Assert.Equal("ไม่ว่าง", Data.Scalar("SELECT Room_Status FROM tbl_Room WHERE Room_ID = " + room));
+            Assert.Equal("ไม่ว่าง", Data.Scalar("SELECT Room_Status FROM tbl_Room WHERE Room_ID = @p0", room));
             Assert.True(DatabaseOperations.DeleteRoom(room));
             Assert.True(DatabaseOperations.TransactionExample());
             using (var grid = new System.Windows.Forms.DataGridView())

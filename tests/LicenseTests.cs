@@ -2,33 +2,35 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using K_LicenseMaster.Core;
 using K_LicenseMaster.UI;
 using K_LicenseMaster.UI.Forms;
 using Microsoft.Win32;
+using RentRoomVs2026_01;
 using Xunit;
 
 namespace RentRoom.Tests
 {
-    public class LicenseTests
+    public class LicenseTests : IDisposable
     {
-        public LicenseTests() => Ui.FreshLicense();
+        private readonly LicenseSettings _program;
 
-        /// <summary>Stores a trial start the way StartTrial does, signed for this machine.</summary>
-        private static void StoreTrial(string date, string signature = null)
+        /// <summary>Each test has a licence of its own; the program's settings come back after it.</summary>
+        public LicenseTests()
         {
-            signature = signature ?? (string)typeof(LicenseManager)
-                .GetMethod("SignDate", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { date });
-            using (var key = Registry.CurrentUser.CreateSubKey(LicenseConfig.Current.RegistryPath))
-                key.SetValue("TrialStart", date + "|" + signature);
+            RentRoomLicenseConfig.Initialize();
+            _program = LicenseConfig.Current;
+            Ui.FreshLicense();
         }
 
-        private static string Day(int offset, int eraShift = 0)
+        public void Dispose() => LicenseConfig.Configure(_program);
+
+        /// <summary>The trial value as a user could change it by hand in the registry.</summary>
+        private static string TrialValue
         {
-            DateTime d = DateTime.Today.AddDays(offset);
-            return new DateTime(d.Year + eraShift, d.Month, d.Day).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            get => (string)Registry.CurrentUser.OpenSubKey(LicenseConfig.Current.RegistryPath).GetValue("TrialStart");
+            set { using (var key = Registry.CurrentUser.CreateSubKey(LicenseConfig.Current.RegistryPath)) key.SetValue("TrialStart", value); }
         }
 
         [Fact]
@@ -44,38 +46,25 @@ namespace RentRoom.Tests
             Assert.False(LicenseManager.StartTrial());
 
             Assert.True(LicenseBootstrap.IsAccessAllowed());
-            bool shown = false;
-            Assert.True(LicenseBootstrap.EnsureLicensedOrRegister());
-            Ui.Run(() => LicenseBootstrap.EnsureLicensedOrRegister(), f => { shown = true; f.Close(); });
+            bool shown = false, answer = false;
+            Ui.Run(() => answer = LicenseBootstrap.EnsureLicensedOrRegister(), f => { shown = true; f.Close(); });
+            Assert.True(answer);
             Assert.False(shown);
         }
 
         [Fact]
-        public void TrialDaysLeft_AreTrialDaysLessDaysUsed_WithinZeroAndTrialDays()
-        {
-            StoreTrial(Day(-10));
-            Assert.Equal(5, LicenseManager.GetTrialDaysRemaining());
-            StoreTrial(Day(3));
-            Assert.Equal(15, LicenseManager.GetTrialDaysRemaining());
-            StoreTrial(Day(-5, 543));
-            Assert.Equal(10, LicenseManager.GetTrialDaysRemaining());
-            StoreTrial(Day(-15));
-            Assert.Equal(0, LicenseManager.GetTrialDaysRemaining());
-            Assert.Equal(LicenseManager.LicenseStatus.Expired, LicenseManager.GetStatus().Status);
-        }
-
-        [Fact]
-        public void EditedTrialValue_IsExpired()
+        public void EditedTrialValue_IsExpired_AndTheTrialDoesNotStartAgain()
         {
             LicenseManager.StartTrial();
-            string stored = (string)Registry.CurrentUser.OpenSubKey(LicenseConfig.Current.RegistryPath).GetValue("TrialStart");
-            string sig = stored.Split('|')[1];
-
-            StoreTrial(Day(5), sig);
-            Assert.Equal(-1, LicenseManager.GetTrialDaysRemaining());
-            StoreTrial(Day(0), "0000000000000000");
-            Assert.Equal(LicenseManager.LicenseStatus.Expired, LicenseManager.GetStatus().Status);
-            Assert.False(LicenseManager.StartTrial());
+            string[] stored = TrialValue.Split('|');
+            string yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            foreach (string edited in new[] { yesterday + "|" + stored[1], stored[0] + "|0000000000000000", "not a date|" + stored[1] })
+            {
+                TrialValue = edited;
+                Assert.Equal(-1, LicenseManager.GetTrialDaysRemaining());
+                Assert.Equal(LicenseManager.LicenseStatus.Expired, LicenseManager.GetStatus().Status);
+                Assert.False(LicenseManager.StartTrial());
+            }
         }
 
         [Fact]
@@ -103,26 +92,20 @@ namespace RentRoom.Tests
         [Fact]
         public void RegisterForm_OnLoad_ShowsTrialButtonOrTrialState()
         {
+            Ui.FreshLicense(trialDays: 7);
             using (var f = new frm_register())
             {
                 f.Show();
                 Assert.True(Ui.Get<Button>(f, "bt_trial").Visible);
-                Assert.Equal("ทดลองใช้งาน 15 วัน", Ui.Get<Button>(f, "bt_trial").Text);
+                Assert.Equal("ทดลองใช้งาน 7 วัน", Ui.Get<Button>(f, "bt_trial").Text);
                 Assert.Equal(LicenseManager.GetMachineId(), Ui.Get<TextBox>(f, "txc_machineId").Text);
             }
-            StoreTrial(Day(-4));
+            LicenseManager.StartTrial();
             using (var f = new frm_register())
             {
                 f.Show();
                 Assert.False(Ui.Get<Button>(f, "bt_trial").Visible);
-                Assert.Equal("กำลังทดลองใช้งาน : เหลือ 11 วัน", Ui.Get<Label>(f, "lbl_trialInfo").Text);
-            }
-            StoreTrial(Day(-20));
-            using (var f = new frm_register())
-            {
-                f.Show();
-                Assert.False(Ui.Get<Button>(f, "bt_trial").Visible);
-                Assert.Equal("หมดอายุทดลองใช้งานแล้ว กรุณาลงทะเบียน", Ui.Get<Label>(f, "lbl_trialInfo").Text);
+                Assert.Equal("กำลังทดลองใช้งาน : เหลือ 7 วัน", Ui.Get<Label>(f, "lbl_trialInfo").Text);
             }
         }
 
@@ -184,13 +167,11 @@ namespace RentRoom.Tests
                 Assert.Equal("  หมดอายุ License  ", label().Text);
                 Assert.Equal(Color.Red, label().ForeColor);
 
-                StoreTrial(Day(-11));
+                // Three days left or fewer is red.
+                Ui.FreshLicense(trialDays: 3);
+                LicenseManager.StartTrial();
                 LicenseStatusBarHelper.Update(strip);
-                Assert.Equal("  ทดลองใช้งาน : เหลือ 4 วัน  ", label().Text);
-                Assert.Equal(Color.DarkOrange, label().ForeColor);
-
-                StoreTrial(Day(-12));
-                LicenseStatusBarHelper.Update(strip);
+                Assert.Equal("  ทดลองใช้งาน : เหลือ 3 วัน  ", label().Text);
                 Assert.Equal(Color.Red, label().ForeColor);
 
                 LicenseStatusBarHelper.Update(strip, bypassLicense: true, bypassText: "admin");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Windows.Forms;
-using K_LicenseMaster.Core;
 using Newtonsoft.Json.Linq;
 using RentRoomVs2026_01;
 using RentRoomVs2026_01.Api;
@@ -59,7 +58,7 @@ namespace RentRoom.Tests
                 Ui.Get<ToolStripMenuItem>(main, "setting_3_ToolStripMenuItem").PerformClick();
                 Assert.Equal("ADMIN", Program.User_Level);
             }, answer: _ => DialogResult.No);
-            Assert.StartsWith("ระบบจัดการการเช่าห้อง RentRoom2026", shown[0]);
+            Assert.Equal("ระบบจัดการการเช่าห้อง RentRoom2026\nรองรับการจัดการห้องพัก ผู้เช่า สัญญา บิล และผู้ใช้งาน\nเวอร์ชัน: 1.0.0", shown[0]);
             Assert.Equal(new[] { "ต้องการออกจากระบบใช่หรือไม่?", "ต้องการออกจากโปรแกรมใช่หรือไม่?" }, shown.Skip(1));
 
             // Logging out closes the main window, which asks again; No keeps the program open.
@@ -117,7 +116,6 @@ namespace RentRoom.Tests
                 Ui.Get<ToolStripMenuItem>(main, "weight_1_ToolStripMenuItem").PerformClick();
                 var browser = main.MdiChildren.OfType<frm_DataBrowser>().Single();
                 var view = Ui.Get<System.Data.DataView>(browser, "_dataView");
-                int all = view.Count;
                 Ui.Get<TextBox>(browser, "txtSearch").Text = "ผู้เช่า " + tenant;
                 Assert.Equal(1, view.Count);
                 Assert.Equal("จำนวนรายการ: 1", Ui.Get<Label>(browser, "lblRecordCount").Text.Replace(",", ""));
@@ -129,7 +127,6 @@ namespace RentRoom.Tests
                 Ui.Get<Button>(browser, "btnRefresh").PerformClick();
                 Assert.Equal(1, Ui.Get<System.Data.DataView>(browser, "_dataView").Count);
                 Ui.Get<Button>(browser, "btnExportExcel").PerformClick();
-                Assert.True(all >= 1);
                 foreach (string report in new[] { "weight_2_ToolStripMenuItem", "weight_3_ToolStripMenuItem", "weight_4_ToolStripMenuItem" })
                     Ui.Get<ToolStripMenuItem>(main, report).PerformClick();
                 Assert.Equal(4, main.MdiChildren.OfType<frm_DataBrowser>().Select(f => f.Name).Distinct().Count());
@@ -152,7 +149,7 @@ namespace RentRoom.Tests
                 int room = Data.Room(Data.RoomType());
                 Data.Contract(room, Data.Tenant());
                 MeterReadingService.SyncMeterReadings(new[] { new RentRoomVs2026_01.Api.Models.MeterReadingDto { RoomId = room, YearMonth = "2026-06", WaterMeter = 5, ElectricMeter = 9 } });
-                bill = Convert.ToInt32(Data.Scalar("SELECT AID FROM tbl_Process WHERE YearMonth = '2026-06' AND Room_ID = " + room));
+                bill = Convert.ToInt32(Data.Scalar("SELECT AID FROM tbl_Process WHERE YearMonth = @p0 AND Room_ID = @p1", "2026-06", room));
                 frm_main main = Screen.Main();
                 foreach (string report in new[] { "rpt_bill1_ToolStripMenuItem", "rpt_bill2_ToolStripMenuItem", "rpt_bill3_ToolStripMenuItem" })
                     Ui.Get<ToolStripMenuItem>(main, report).PerformClick();
@@ -169,20 +166,19 @@ namespace RentRoom.Tests
                 }
                 else
                 {
-                    texts.Add(dialog.Controls[0].Controls.OfType<PictureBox>().SelectMany(p => ((FastReport.ReportPage)p.Tag).ReportTitle.Objects)
-                        .OfType<FastReport.TextObject>().Select(t => t.Text).ToArray());
+                    texts.Add(Ui.PreviewTexts(dialog));
                     dialog.Close();
                 }
             });
             Assert.Equal(new[] { "เลือกบิลที่ต้องการพิมพ์", "ReportPreview", "เลือกงวดบิล", "ReportPreview", "ReportPreview" },
                 previews.Select(p => p.StartsWith("ReportPreview") ? "ReportPreview" : p.Substring(p.IndexOf(' ') + 1)));
-            string Money(string sql) => Convert.ToDecimal(Data.Scalar(sql)).ToString("N2");
+            string Money(string sql, params object[] values) => Convert.ToDecimal(Data.Scalar(sql, values)).ToString("N2");
             string After(string[] page, string label, int cell) => page[Array.IndexOf(page, label) + cell];
-            Assert.Equal(Money("SELECT TotalAmount_net FROM tbl_Process WHERE AID = " + bill), After(texts[0], "ยอดรวมสุทธิ", 1));
-            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE YearMonth = '2026-06'"), After(texts[1], "รวมทั้งหมด", 5));
-            Assert.Equal(Money("SELECT SUM(RentalAmount) FROM tbl_Process WHERE YearMonth = '2026-06'"), After(texts[1], "รวมทั้งหมด", 1));
+            Assert.Equal(Money("SELECT TotalAmount_net FROM tbl_Process WHERE AID = @p0", bill), After(texts[0], "ยอดรวมสุทธิ", 1));
+            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE YearMonth = @p0", "2026-06"), After(texts[1], "รวมทั้งหมด", 5));
+            Assert.Equal(Money("SELECT SUM(RentalAmount) FROM tbl_Process WHERE YearMonth = @p0", "2026-06"), After(texts[1], "รวมทั้งหมด", 1));
             Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process"), After(texts[2], "รวม", 5));
-            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE PaymentStatus IS NULL OR PaymentStatus <> 'ชำระแล้ว'"), After(texts[2], "รวม", 7));
+            Assert.Equal(Money("SELECT SUM(TotalAmount_net) FROM tbl_Process WHERE PaymentStatus IS NULL OR PaymentStatus <> @p0", "ชำระแล้ว"), After(texts[2], "รวม", 7));
         }
 
         [Fact]
@@ -229,7 +225,7 @@ namespace RentRoom.Tests
                     Assert.Equal(1, (int)first["SuccessCount"]);
                     JObject again = JObject.Parse(post(reading.Replace("{0}", "31")).Content.ReadAsStringAsync().Result);
                     Assert.Equal("ห้อง " + room + ": อัปเดตมิเตอร์งวด 2026-07 สำเร็จ", (string)again["Messages"][0]);
-                    Assert.Equal(31, Convert.ToInt32(Data.Scalar("SELECT CurrentWaterMeterReading FROM tbl_Process WHERE YearMonth = '2026-07' AND Room_ID = " + room)));
+                    Assert.Equal(31, Convert.ToInt32(Data.Scalar("SELECT CurrentWaterMeterReading FROM tbl_Process WHERE YearMonth = @p0 AND Room_ID = @p1", "2026-07", room)));
                     JObject below = JObject.Parse(post(reading.Replace("2026-07", "2026-08").Replace("{0}", "2")).Content.ReadAsStringAsync().Result);
                     Assert.Equal(1, (int)below["FailedCount"]);
                     Assert.Equal(400, (int)post("").StatusCode);
@@ -250,8 +246,6 @@ namespace RentRoom.Tests
             string label = null;
             Ui.Run(() =>
             {
-                Ui.FreshLicense();
-                LicenseManager.StartTrial();
                 frm_main main = Screen.Main();
                 label = main.Controls.OfType<StatusStrip>().Single().Items["lbl_licenseStatus"].Text;
                 SettingsItem(main, "ลงทะเบียน License").PerformClick();

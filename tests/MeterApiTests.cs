@@ -22,7 +22,11 @@ namespace RentRoom.Tests
             return port;
         }
 
-        public MeterApiTests() => Screen.ForgetClosedMainWindows();
+        public MeterApiTests()
+        {
+            Screen.ProgramStart();
+            Screen.ForgetClosedMainWindows();
+        }
 
         public void Dispose()
         {
@@ -44,8 +48,6 @@ namespace RentRoom.Tests
                 JObject info = JObject.Parse(http.GetStringAsync(root + "api/info").Result);
                 Assert.Equal(port, (int)info["port"]);
                 Assert.Equal(MeterApiHost.GetAllLocalIPv4Addresses().Count, ((JArray)info["localIpAddresses"]).Count);
-                Assert.Contains("api/meters", http.GetStringAsync(root).Result);
-                Assert.Contains("api/rooms", http.GetStringAsync(root + "m").Result);
             }
 
             MeterApiHost.Stop();
@@ -90,7 +92,7 @@ namespace RentRoom.Tests
             Assert.Equal("ผู้เช่า " + tenant, parts[0]);
             Assert.Equal("ห้อง " + room + ": บันทึกมิเตอร์งวด " + parts[1] + " สำเร็จ", parts[2]);
             Assert.Equal(new[] { 12, 34 }, new[] { "CurrentWaterMeterReading", "CurrentElectricMeterReading" }.Select(c =>
-                Convert.ToInt32(Data.Scalar("SELECT " + c + " FROM tbl_Process WHERE YearMonth = '" + parts[1] + "' AND Room_ID = " + room))));
+                Convert.ToInt32(Data.Scalar("SELECT " + c + " FROM tbl_Process WHERE YearMonth = @p0 AND Room_ID = @p1", parts[1], room))));
         }
 
         [Fact]

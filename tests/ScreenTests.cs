@@ -131,14 +131,15 @@ namespace RentRoom.Tests
         [Fact]
         public void Contracts_DocumentPreviewAndPictureSavedWithTheContract()
         {
-            var dialogs = new System.Collections.Generic.List<string>();
+            string[] document = null;
+            string id = null, tenant = null;
             var shown = Ui.Run(() =>
             {
                 int room = Data.Room(Data.RoomType());
-                string tenant = Data.Tenant();
+                tenant = Data.Tenant();
                 frm_main main = Screen.Main();
                 Screen s = Screen.Open(main, "data_4_ToolStripMenuItem");
-                string id = s.NextId("Contract_ID");
+                id = s.NextId("Contract_ID");
                 s.Set("Contract_Number", "CT-" + id).Set("Date_Contact", DateTime.Today).Set("Room_ID", room).Set("Ten_ID", tenant).Set("RentalAmount", "4500");
                 s.Click("btnSave");
                 s.Select("Contract_ID", id);
@@ -147,10 +148,11 @@ namespace RentRoom.Tests
                 Doc("บันทึกสัญญาเป็นรูป").PerformClick();
                 Assert.NotNull(s.Editor("Contract_picture").Tag);
                 s.Click("btnSave");
-                Assert.NotEqual(DBNull.Value, Data.Scalar("SELECT Contract_picture FROM tbl_Contracts WHERE Contract_ID = " + id));
+                Assert.NotEqual(DBNull.Value, Data.Scalar("SELECT Contract_picture FROM tbl_Contracts WHERE Contract_ID = @p0", int.Parse(id)));
                 main.Dispose();
-            }, dialog => { dialogs.Add(dialog.Name + ":" + dialog.Controls.Count); dialog.Close(); });
-            Assert.Equal(new[] { "ReportPreview:1" }, dialogs);
+            }, dialog => { document = Ui.PreviewTexts(dialog); dialog.Close(); });
+            Assert.Contains("เลขที่สัญญา : CT-" + id, document);
+            Assert.Contains("ผู้เช่า : ผู้เช่า " + tenant, document);
             Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว", "สร้างภาพสัญญาแล้ว — กด \"บันทึก\" เพื่อเก็บในระบบ", "บันทึกข้อมูลเรียบร้อยแล้ว" }, shown);
         }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using K_LicenseMaster.Core;
+using K_LicenseMaster.UI;
 using RentRoomVs2026_01;
 using RentRoomVs2026_01.Forms;
 using Xunit;
@@ -16,10 +18,21 @@ namespace RentRoom.Tests
 
         public Screen(frm_EntityManager form) { Form = form; }
 
-        public static frm_main Main(string user = "admin", string password = "admin")
+        /// <summary>
+        /// What Program.Main does before the login: the licence check, passed by starting the trial
+        /// in the test's own registry as a user does, then the schema update.
+        /// </summary>
+        public static void ProgramStart()
         {
             RentRoomLicenseConfig.Initialize();
+            LicenseManager.StartTrial();
+            Assert.True(LicenseBootstrap.IsAccessAllowed());
             DatabaseSchemaUpdater.ApplyPendingUpdates();
+        }
+
+        public static frm_main Main(string user = "admin", string password = "admin")
+        {
+            ProgramStart();
             ForgetClosedMainWindows();
             MeterApiSettings.Save(false, 9080, "");
             Assert.True(UserAuthentication.Authenticate(user, password, out string message), message);

@@ -64,6 +64,11 @@ namespace RentRoom.Tests
         public static IEnumerable<Button> AllButtons(Control c) =>
             c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(AllButtons));
 
+        /// <summary>The text objects on the pages of a report preview window.</summary>
+        public static string[] PreviewTexts(Form preview) =>
+            preview.Controls[0].Controls.OfType<PictureBox>().SelectMany(p => ((FastReport.ReportPage)p.Tag).ReportTitle.Objects)
+                .OfType<FastReport.TextObject>().Select(t => t.Text).ToArray();
+
         /// <summary>Types a full path into a Mono file dialog and presses its Save or Open button.</summary>
         public static void ChooseFile(Form dialog, string path)
         {

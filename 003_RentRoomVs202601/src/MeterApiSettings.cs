@@ -80,8 +80,9 @@ namespace RentRoomVs2026_01
             SetAppSetting(config, "MeterApiPort", port.ToString());
             SetAppSetting(config, "MeterApiQrIpAddress",
                 string.IsNullOrWhiteSpace(qrIpAddress) ? string.Empty : qrIpAddress.Trim());
-            // Writes to the executable's config file, then refreshes the cached appSettings
-            // section so the getters above return the new values immediately.
+            // Writes to the executable's config file, which the getters above read through
+            // ReadSetting, so they return the new values at once; RefreshSection drops the cached
+            // appSettings section where the runtime reloads it.
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
 

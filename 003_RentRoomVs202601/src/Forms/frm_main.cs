@@ -731,9 +731,9 @@ namespace RentRoomVs2026_01.Forms
         }
 
         /// <summary>
-        /// Closing the main window always asks for confirmation; answering No cancels the close. On
+        /// Closing the main window asks for confirmation once; answering No cancels the close. On
         /// Yes, the meter API is stopped first so its listener does not outlive the UI, and then
-        /// the application exits.
+        /// the application exits; the close that exit makes again does not ask.
         /// </summary>
         private void frm_main_FormClosing(object sender, FormClosingEventArgs e)
         {

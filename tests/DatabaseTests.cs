@@ -27,6 +27,22 @@ namespace RentRoom.Tests
             Assert.Equal(expected, ConnectionSettings.ConnectionString);
             Assert.Equal(expected, File.ReadAllText(ConnectionSettings.ExternalConfigPath));
             Assert.True(DbHelper.TestConnection());
+
+            // A start that can't save the string (here a folder stands where the file goes) still uses it.
+            var cached = typeof(ConnectionSettings).GetField("_resolvedConnectionString", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            File.Delete(ConnectionSettings.ExternalConfigPath);
+            Directory.CreateDirectory(ConnectionSettings.ExternalConfigPath);
+            try
+            {
+                cached.SetValue(null, null);
+                Assert.Equal(expected, ConnectionSettings.ConnectionString);
+            }
+            finally
+            {
+                Directory.Delete(ConnectionSettings.ExternalConfigPath);
+                cached.SetValue(null, null);
+                ConnectionSettings.Initialize();
+            }
         });
 
         [Fact]
@@ -50,14 +66,22 @@ namespace RentRoom.Tests
 
             string name = "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Assert.True(UserAuthentication.AddUser(name, "pw", "", "user", "", "", true, false, out message), message);
+            string Stored() => (string)Data.Scalar("SELECT Password FROM tbl_Users WHERE Username = @p0", name);
+            Assert.NotEqual("pw", Stored());
             Assert.True(UserAuthentication.Authenticate(name, "pw", out message));
+
+            // A password an older database keeps as plain text is hashed at the start and still logs in.
+            DbHelper.ExecuteNonQuery("UPDATE tbl_Users SET Password = @pw WHERE Username = @u", new[] { new SqlParameter("@pw", "plain-pw"), new SqlParameter("@u", name) });
+            DatabaseSchemaUpdater.ApplyPendingUpdates();
+            Assert.NotEqual("plain-pw", Stored());
+            Assert.True(UserAuthentication.Authenticate(name, "plain-pw", out message), message);
             Assert.Equal("USER", Program.User_Level);
             Assert.True(Program.User_CanSave);
             Assert.False(Program.User_CanDelete);
             Assert.Contains(name, UserAuthentication.GetAllUsernames());
 
             DbHelper.ExecuteNonQuery("UPDATE tbl_Users SET User_Status = @status WHERE Username = @u", new[] { new SqlParameter("@status", "ระงับ"), new SqlParameter("@u", name) });
-            Assert.False(UserAuthentication.Authenticate(name, "pw", out message));
+            Assert.False(UserAuthentication.Authenticate(name, "plain-pw", out message));
             Assert.Equal("บัญชีผู้ใช้นี้ยังไม่ได้เปิดใช้งานหรือถูกระงับ", message);
             Assert.DoesNotContain(name, UserAuthentication.GetAllUsernames());
             Assert.Contains(name, UserAuthentication.GetAllUsers().Rows.Cast<DataRow>().Select(r => (string)r["Username"]));
@@ -177,6 +201,15 @@ namespace RentRoom.Tests
             RoomMeterDto listed = MeterReadingService.GetRoomsForMeterReading("2026-02").Single(r => r.RoomId == room);
             Assert.Equal("ผู้เช่า " + tenant, listed.TenantName);
             Assert.Null(listed.BillAid);
+
+            // The month's own bill is not its previous reading: a reading is listed, and corrected
+            // downwards, against the month before.
+            Assert.Equal(1, MeterReadingService.SyncMeterReadings(new[] { new MeterReadingDto { RoomId = room, YearMonth = "2026-02", WaterMeter = 12, ElectricMeter = 30 } }).SuccessCount);
+            listed = MeterReadingService.GetRoomsForMeterReading("2026-02").Single(r => r.RoomId == room);
+            Assert.Equal(new int?[] { 0, 0, 12 }, new int?[] { listed.PreviousWater, listed.PreviousElectric, listed.CurrentWater });
+            MeterSyncResult corrected = MeterReadingService.SyncMeterReadings(new[] { new MeterReadingDto { RoomId = room, YearMonth = "2026-02", WaterMeter = 10, ElectricMeter = 30 } });
+            Assert.Equal(1, corrected.SuccessCount);
+            Assert.Equal(10, Convert.ToInt32(Data.Scalar("SELECT WaterUsage FROM tbl_Process WHERE YearMonth = @p0 AND Room_ID = @p1", "2026-02", room)));
             Assert.DoesNotContain(MeterReadingService.GetRoomsForMeterReading("2026-02"), r => r.RoomId == empty);
 
             MeterSyncResult refused = MeterReadingService.SyncMeterReadings(new[]

@@ -57,20 +57,33 @@ namespace RentRoom.Tests
                 Ui.Get<ToolStripMenuItem>(main, "setting_2_ToolStripMenuItem").PerformClick();
                 Ui.Get<ToolStripMenuItem>(main, "setting_3_ToolStripMenuItem").PerformClick();
                 Assert.Equal("ADMIN", Program.User_Level);
+                main.Dispose();
             }, answer: _ => DialogResult.No);
             Assert.Equal("ระบบจัดการการเช่าห้อง RentRoom2026\nรองรับการจัดการห้องพัก ผู้เช่า สัญญา บิล และผู้ใช้งาน\nเวอร์ชัน: 1.0.0", shown[0]);
             Assert.Equal(new[] { "ต้องการออกจากระบบใช่หรือไม่?", "ต้องการออกจากโปรแกรมใช่หรือไม่?" }, shown.Skip(1));
 
-            // Logging out closes the main window, which asks again; No keeps the program open.
-            shown = Ui.Run(() =>
+            // From the program's start: logging out closes the main window without asking to close
+            // the program, and the login comes again.
+            int logins = 0;
+            shown = Ui.Run(Program.Main, dialog =>
             {
-                main = Screen.Main();
-                Ui.Get<ToolStripMenuItem>(main, "setting_2_ToolStripMenuItem").PerformClick();
-                Assert.Equal("", Program.User_Level);
-                Assert.False(main.IsDisposed);
-                main.Dispose();
-            }, answer: text => text == "ต้องการออกจากระบบใช่หรือไม่?" ? DialogResult.Yes : DialogResult.No);
-            Assert.Equal(new[] { "ต้องการออกจากระบบใช่หรือไม่?", "ต้องการปิดโปรแกรม ใช่หรือไม่?" }, shown);
+                if (!(dialog is frm_login login) || ++logins > 1) { dialog.Close(); return; }
+                var logout = new Timer { Interval = 100 };
+                logout.Tick += (s, e) =>
+                {
+                    frm_main opened = Application.OpenForms.OfType<frm_main>().FirstOrDefault(f => f.Visible && !f.InvokeRequired);
+                    if (opened == null) return;
+                    logout.Dispose();
+                    Ui.Get<ToolStripMenuItem>(opened, "setting_2_ToolStripMenuItem").PerformClick();
+                };
+                logout.Start();
+                Ui.Get<ComboBox>(login, "cmb_username").Text = "admin";
+                Ui.Get<TextBox>(login, "txc_password").Text = "admin";
+                Ui.Get<Button>(login, "bt_login").PerformClick();
+            });
+            Assert.Equal(new[] { "ต้องการออกจากระบบใช่หรือไม่?" }, shown);
+            Assert.Equal(2, logins);
+            Assert.Equal("", Program.User_Level);
         }
 
         [Fact]
@@ -115,6 +128,9 @@ namespace RentRoom.Tests
                 frm_main main = Screen.Main();
                 Ui.Get<ToolStripMenuItem>(main, "weight_1_ToolStripMenuItem").PerformClick();
                 var browser = main.MdiChildren.OfType<frm_DataBrowser>().Single();
+                Button refresh = Ui.Get<Button>(browser, "btnRefresh"), close = Ui.Get<Button>(browser, "btnClose");
+                Assert.True(refresh.Right < Ui.Get<Button>(browser, "btnExportExcel").Left, "refresh beside the export buttons");
+                Assert.True(close.Right <= close.Parent.ClientSize.Width, "close button inside the toolbar");
                 var view = Ui.Get<System.Data.DataView>(browser, "_dataView");
                 Ui.Get<TextBox>(browser, "txtSearch").Text = "ผู้เช่า " + tenant;
                 Assert.Equal(1, view.Count);
@@ -143,6 +159,7 @@ namespace RentRoom.Tests
         {
             var previews = new System.Collections.Generic.List<string>();
             var texts = new System.Collections.Generic.List<string[]>();
+            var pages = new System.Collections.Generic.List<System.Drawing.Size>();
             int bill = 0;
             Ui.Run(() =>
             {
@@ -167,11 +184,14 @@ namespace RentRoom.Tests
                 else
                 {
                     texts.Add(Ui.PreviewTexts(dialog));
+                    pages.Add(dialog.Controls[0].Controls.OfType<PictureBox>().First().Image.Size);
                     dialog.Close();
                 }
             });
             Assert.Equal(new[] { "เลือกบิลที่ต้องการพิมพ์", "ReportPreview", "เลือกงวดบิล", "ReportPreview", "ReportPreview" },
                 previews.Select(p => p.StartsWith("ReportPreview") ? "ReportPreview" : p.Substring(p.IndexOf(' ') + 1)));
+            // The invoice is portrait; the two wide tables are printed landscape.
+            Assert.Equal(new[] { false, true, true }, pages.Select(p => p.Width > p.Height));
             string Money(string sql, params object[] values) => Convert.ToDecimal(Data.Scalar(sql, values)).ToString("N2");
             string After(string[] page, string label, int cell) => page[Array.IndexOf(page, label) + cell];
             Assert.Equal(Money("SELECT TotalAmount_net FROM tbl_Process WHERE AID = @p0", bill), After(texts[0], "ยอดรวมสุทธิ", 1));
@@ -205,7 +225,7 @@ namespace RentRoom.Tests
                 Ui.Get<Button>(dialog, "_btnCopyUrl").PerformClick();
                 copied = Clipboard.GetText();
                 if (Ui.Get<PictureBox>(dialog, "_picQr").Image is System.Drawing.Bitmap image)
-                    qr = image.Width + "x" + image.Height + " " + new ZXing.BarcodeReader().Decode(image)?.Text;
+                    qr = image.Width + "x" + image.Height + " " + new ZXing.BarcodeReader { Options = { PureBarcode = true } }.Decode(image)?.Text;
                 dialog.Close();
             });
             try

@@ -131,6 +131,6 @@ CREATE TABLE tbl_Users
     Date_Update DATETIME NULL
 );
 
--- The first administrator; change the password after the first login.
+-- The first administrator, password admin (stored as its PBKDF2 hash); change it after the first login.
 INSERT INTO tbl_Users (Username, Password, User_FullName, User_Level, User_Status, User_CanSave, User_CanDelete, Date_Create)
-VALUES (N'admin', N'admin', N'ผู้ดูแลระบบ', N'ADMIN', N'ใช้งาน', 1, 1, GETDATE());
+VALUES (N'admin', N'PBKDF2$100000$6u1r7kX+Lan7JFXBqrmWxw==$PpchNy1OUH6lgUYXAcu6i2PUhdb5WpRDYoX8sb1lEXM=', N'ผู้ดูแลระบบ', N'ADMIN', N'ใช้งาน', 1, 1, GETDATE());

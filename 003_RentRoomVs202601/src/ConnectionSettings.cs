@@ -74,8 +74,18 @@ namespace RentRoomVs2026_01
                 if (TryOpen(candidate))
                 {
                     // The first string that opens is saved, so on the next start the external file
-                    // is tried first.
-                    SaveExternalConfig(candidate);
+                    // is tried first. A folder that can't be written only loses that; the string
+                    // still works and is cached.
+                    try
+                    {
+                        SaveExternalConfig(candidate);
+                    }
+                    catch (IOException)
+                    {
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                    }
                     return candidate;
                 }
             }

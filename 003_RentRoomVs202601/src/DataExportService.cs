@@ -103,10 +103,10 @@ namespace RentRoomVs2026_01
                     return;
                 }
 
-                PdfTablePrinter printer = new PdfTablePrinter(dataTable, reportTitle, save.FileName, printerName);
                 // Print is synchronous with StandardPrintController, so the success message
                 // appears after the file has been spooled.
-                printer.Print();
+                using (PdfTablePrinter printer = new PdfTablePrinter(dataTable, reportTitle, save.FileName, printerName))
+                    printer.Print();
                 MessageBox.Show(owner, "ส่งออก PDF สำเร็จ", reportTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
@@ -136,7 +136,7 @@ namespace RentRoomVs2026_01
         /// Draws the table page by page; row position and column widths are kept between PrintPage
         /// calls.
         /// </summary>
-        private sealed class PdfTablePrinter
+        private sealed class PdfTablePrinter : IDisposable
         {
             private readonly DataTable _dataTable;
             private readonly string _title;
@@ -145,7 +145,7 @@ namespace RentRoomVs2026_01
             private int _currentRowIndex;
             private List<int> _columnWidths;
             /// <summary>
-            /// These fonts are never disposed by this class.
+            /// These fonts are disposed with the printer.
             /// </summary>
             private readonly Font _titleFont = new Font("Segoe UI", 14f, FontStyle.Bold);
             private readonly Font _headerFont = new Font("Segoe UI", 8.5f, FontStyle.Bold);
@@ -157,6 +157,13 @@ namespace RentRoomVs2026_01
                 _title = title;
                 _outputPath = outputPath;
                 _printerName = printerName;
+            }
+
+            public void Dispose()
+            {
+                _titleFont.Dispose();
+                _headerFont.Dispose();
+                _bodyFont.Dispose();
             }
 
             public void Print()
@@ -239,10 +246,18 @@ namespace RentRoomVs2026_01
                 foreach (DataColumn column in _dataTable.Columns)
                 {
                     int measured = Math.Max(fallbackWidth, (int)graphics.MeasureString(column.ColumnName, _headerFont).Width + 16);
-                    // Each column is capped at 180, so the total width can still be more or less
-                    // than the page.
+                    // Each column is capped at 180.
                     measured = Math.Min(measured, 180);
                     _columnWidths.Add(measured);
+                }
+
+                // Columns widened for their headers are scaled back together when they would run
+                // past the page, so the rightmost ones are not cut off.
+                int totalWidth = _columnWidths.Sum();
+                if (totalWidth > availableWidth)
+                {
+                    for (int index = 0; index < _columnWidths.Count; index++)
+                        _columnWidths[index] = _columnWidths[index] * availableWidth / totalWidth;
                 }
             }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 
 namespace RentRoomVs2026_01
@@ -15,10 +17,11 @@ namespace RentRoomVs2026_01
                 using (SqlConnection connection = DbHelper.GetConnection())
                 {
                     connection.Open();
-                    // Both steps share one connection; if the first throws, the second is skipped
+                    // The steps share one connection; if one throws, the later ones are skipped
                     // and the error is swallowed below.
                     EnsureContractPictureColumn(connection);
                     EnsureBusinessInfoTable(connection);
+                    EnsurePasswordHashes(connection);
                 }
             }
             catch
@@ -64,6 +67,30 @@ END";
             using (SqlCommand command = new SqlCommand(createSql, connection))
             {
                 command.ExecuteNonQuery();
+            }
+        }
+
+        private static void EnsurePasswordHashes(SqlConnection connection)
+        {
+            // Passwords an older database keeps as plain text are replaced by their hash, so the
+            // same passwords still log in.
+            var plainPasswords = new Dictionary<int, string>();
+            using (SqlCommand command = new SqlCommand("SELECT User_ID, Password FROM tbl_Users WHERE Password NOT LIKE @hashed", connection))
+            {
+                command.Parameters.AddWithValue("@hashed", "PBKDF2$%");
+                using (SqlDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        plainPasswords[Convert.ToInt32(reader["User_ID"])] = Convert.ToString(reader["Password"]);
+            }
+
+            foreach (KeyValuePair<int, string> user in plainPasswords)
+            {
+                using (SqlCommand command = new SqlCommand("UPDATE tbl_Users SET Password = @password WHERE User_ID = @id", connection))
+                {
+                    command.Parameters.AddWithValue("@password", UserAuthentication.HashPassword(user.Value));
+                    command.Parameters.AddWithValue("@id", user.Key);
+                    command.ExecuteNonQuery();
+                }
             }
         }
     }

@@ -34,9 +34,10 @@ namespace RentRoomVs2026_01
                 // connection string fails here rather than at Open.
                 return new SqlConnection(GetConnectionString());
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is ConfigurationErrorsException))
             {
-                // The original exception is dropped, and only its translated message is kept.
+                // A configuration error passes as it is, for TestConnectionWithMessage to name; any
+                // other is dropped, and only its translated message is kept.
                 throw new Exception(cs_accessories.TranslateErrorMessage("Error creating database connection: " + ex.Message));
             }
         }

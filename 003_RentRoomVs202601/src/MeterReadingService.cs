@@ -28,7 +28,7 @@ namespace RentRoomVs2026_01
 
             List<RoomMeterDto> rooms = new List<RoomMeterDto>();
 
-            // lp takes the latest bill of any month as the previous reading, ordered by
+            // lp takes the latest bill of an earlier month as the previous reading, ordered by
             // Process_Date (or Date_Create when null) and then AID; cp is the newest bill of the
             // requested month, if any.
             const string sql = @"
@@ -49,7 +49,7 @@ namespace RentRoomVs2026_01
                         p.CurrentWaterMeterReading,
                         p.CurrentElectricMeterReading
                     FROM tbl_Process p
-                    WHERE p.Room_ID = r.Room_ID
+                    WHERE p.Room_ID = r.Room_ID AND p.YearMonth < @YearMonth
                     ORDER BY ISNULL(p.Process_Date, p.Date_Create) DESC, p.AID DESC
                 ) lp
                 OUTER APPLY (
@@ -161,10 +161,11 @@ namespace RentRoomVs2026_01
 
             try
             {
-                // Rent, rates, fees, tenant and previous readings all come from this lookup; an
-                // empty TenantId means no active contract, so no bill is written.
+                // Rent, rates, fees, tenant and previous readings (from a month before this one)
+                // all come from this lookup; an empty TenantId means no active contract, so no
+                // bill is written.
                 RoomRentalCrudService.BillingAutoFillData autoFill = RoomRentalCrudService.GetBillingAutoFillData(
-                    reading.RoomId, null);
+                    reading.RoomId, null, yearMonth);
 
                 if (string.IsNullOrWhiteSpace(autoFill.TenantId))
                 {

@@ -35,13 +35,18 @@ namespace RentRoomVs2026_01
             DB_serverName = connection.DataSource;
             DB_name = connection.InitialCatalog;
 
-            using (var login = new frm_login())
+            // After a logout (the user is cleared) the login comes again.
+            do
             {
-                if (login.ShowDialog() != DialogResult.OK)
-                    return;
-            }
+                using (var login = new frm_login())
+                {
+                    if (login.ShowDialog() != DialogResult.OK)
+                        return;
+                }
 
-            Application.Run(new frm_main());
+                Application.Run(new frm_main());
+            }
+            while (User_ID == 0);
         }
     }
 }

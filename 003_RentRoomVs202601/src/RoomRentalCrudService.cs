@@ -71,7 +71,12 @@ namespace RentRoomVs2026_01
                     ISNULL(r.Room_Number, N'-') AS Room_Number,
                     t.Ten_picture
                 FROM tbl_Tenants t
-                LEFT JOIN tbl_Contracts c ON c.Ten_ID = t.Ten_ID
+                OUTER APPLY (
+                    SELECT TOP 1 Contract_Number, Room_ID
+                    FROM tbl_Contracts
+                    WHERE Ten_ID = t.Ten_ID
+                    ORDER BY AID DESC
+                ) c
                 LEFT JOIN tbl_Room r ON r.Room_ID = c.Room_ID
                 ORDER BY t.Ten_ID";
 
@@ -209,13 +214,14 @@ namespace RentRoomVs2026_01
 
         /// <summary>
         /// Tenant IDs are taken as one letter followed by digits. The numeric part of the largest
-        /// one plus 1 is padded to three digits, so T007 gives T008 and an empty table gives T001.
-        /// From 1000 onward, RIGHT(...,3) keeps only the last three digits, so 1000 becomes T000.
-        /// Any Ten_ID whose tail is not numeric makes the CAST fail and the call throw.
+        /// one plus 1 is padded to at least three digits, so T007 gives T008, T999 gives T1000 and
+        /// an empty table gives T001. Any Ten_ID whose tail is not numeric makes the CAST fail and
+        /// the call throw.
         /// </summary>
         public static string GetNextTenantId()
         {
-            return ExecuteQuery("SELECT 'T' + RIGHT('000' + CAST(ISNULL(MAX(CAST(SUBSTRING(Ten_ID,2,LEN(Ten_ID)) AS INT)),0)+1 AS VARCHAR),3) FROM tbl_Tenants").Rows[0][0].ToString();
+            int next = Convert.ToInt32(ExecuteQuery("SELECT ISNULL(MAX(CAST(SUBSTRING(Ten_ID,2,LEN(Ten_ID)) AS INT)),0)+1 FROM tbl_Tenants").Rows[0][0]);
+            return "T" + next.ToString("000");
         }
 
         public static string GetNextContractId()
@@ -247,9 +253,10 @@ namespace RentRoomVs2026_01
 
         /// <summary>
         /// Builds default values for a new bill. Both arguments may be null or empty; with neither,
-        /// no contract matches and the result holds only zeros and the given IDs.
+        /// no contract matches and the result holds only zeros and the given IDs. With a yearMonth,
+        /// the previous readings come from a bill of an earlier month.
         /// </summary>
-        public static BillingAutoFillData GetBillingAutoFillData(int? roomId, string tenantId)
+        public static BillingAutoFillData GetBillingAutoFillData(int? roomId, string tenantId, string yearMonth = null)
         {
             var data = new BillingAutoFillData();
 
@@ -260,8 +267,8 @@ namespace RentRoomVs2026_01
                 // Picks one active contract (status 'เข้าแล้ว') matching the room or the tenant; a
                 // room match sorts before a tenant-only match, then the newest contract date
                 // (falling back to Date_Create), then the highest AID. Each contract field left
-                // NULL falls back to the single tbl_PriceRate row, and rent falls back to the
-                // room's price, then 0.
+                // NULL falls back to the single tbl_PriceRate row (NULL while none is saved), and
+                // rent falls back to the room's price, then 0.
                 const string contractQuery = @"
                     SELECT TOP 1
                         c.Room_ID,
@@ -275,7 +282,7 @@ namespace RentRoomVs2026_01
                         ISNULL(c.Other_fees, pr.Other_fees) AS Other_fees
                     FROM tbl_Contracts c
                     LEFT JOIN tbl_Room r ON r.Room_ID = c.Room_ID
-                    CROSS JOIN tbl_PriceRate pr
+                    LEFT JOIN tbl_PriceRate pr ON 1 = 1
                     WHERE c.Contract_Status = N'เข้าแล้ว'
                       AND ((@Room_ID IS NOT NULL AND c.Room_ID = @Room_ID)
                         OR (@Ten_ID <> N'' AND c.Ten_ID = @Ten_ID))
@@ -324,12 +331,13 @@ namespace RentRoomVs2026_01
                             ISNULL(CurrentWaterMeterReading, 0) AS CurrentWaterMeterReading,
                             ISNULL(CurrentElectricMeterReading, 0) AS CurrentElectricMeterReading
                         FROM tbl_Process
-                        WHERE Room_ID = @Room_ID
+                        WHERE Room_ID = @Room_ID AND (@YearMonth IS NULL OR YearMonth < @YearMonth)
                         ORDER BY ISNULL(Process_Date, Date_Create) DESC, AID DESC";
 
                     using (SqlCommand command = new SqlCommand(processQuery, conn))
                     {
                         command.Parameters.AddWithValue("@Room_ID", effectiveRoomId);
+                        command.Parameters.AddWithValue("@YearMonth", (object)yearMonth ?? DBNull.Value);
                         using (SqlDataReader reader = command.ExecuteReader())
                         {
                             if (reader.Read())

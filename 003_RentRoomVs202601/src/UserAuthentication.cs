@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Security.Cryptography;
 using System.Collections.Generic;
 using RentRoomVs2026_01.Core;
 
@@ -29,6 +30,42 @@ namespace RentRoomVs2026_01
         private static bool IsActiveStatus(string status)
         {
             return !IsInactiveStatus(status);
+        }
+
+        private const int PasswordIterations = 100000;
+
+        /// <summary>
+        /// รหัสผ่านเก็บเป็น PBKDF2 (SHA-256) กับ salt ของแต่ละผู้ใช้ ในรูป "PBKDF2$รอบ$salt$hash" (Base64)
+        /// </summary>
+        internal static string HashPassword(string password)
+        {
+            byte[] salt = new byte[16];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                rng.GetBytes(salt);
+            return "PBKDF2$" + PasswordIterations + "$" + Convert.ToBase64String(salt) + "$"
+                + Convert.ToBase64String(DeriveKey(password, salt, PasswordIterations));
+        }
+
+        private static bool VerifyPassword(string password, string stored)
+        {
+            string[] parts = (stored ?? string.Empty).Split('$');
+            int iterations;
+            if (parts.Length != 4 || parts[0] != "PBKDF2" || !int.TryParse(parts[1], out iterations))
+                return false;
+
+            byte[] expected = Convert.FromBase64String(parts[3]);
+            byte[] actual = DeriveKey(password, Convert.FromBase64String(parts[2]), iterations);
+            // Every byte is compared, so the time taken does not tell how much matched.
+            int difference = expected.Length ^ actual.Length;
+            for (int i = 0; i < expected.Length && i < actual.Length; i++)
+                difference |= expected[i] ^ actual[i];
+            return difference == 0;
+        }
+
+        private static byte[] DeriveKey(string password, byte[] salt, int iterations)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, iterations, HashAlgorithmName.SHA256))
+                return pbkdf2.GetBytes(32);
         }
 
         /// <summary>
@@ -63,19 +100,18 @@ namespace RentRoomVs2026_01
                                User_Level,
                                User_Status,
                                User_CanSave,
-                               User_CanDelete
+                               User_CanDelete,
+                               Password
                         FROM tbl_Users
-                        WHERE Username = @username
-                          AND Password = @password";
+                        WHERE Username = @username";
 
                     using (SqlCommand cmd = new SqlCommand(query, conn))
                     {
                         cmd.Parameters.AddWithValue("@username", username);
-                        cmd.Parameters.AddWithValue("@password", password);
 
                         using (SqlDataReader reader = cmd.ExecuteReader())
                         {
-                            if (reader.Read())
+                            if (reader.Read() && VerifyPassword(password, Convert.ToString(reader["Password"])))
                             {
                                 string userStatus = reader["User_Status"]?.ToString()?.Trim();
                                 if (!IsActiveStatus(userStatus))
@@ -252,7 +288,7 @@ namespace RentRoomVs2026_01
                 SqlParameter[] parameters = new SqlParameter[]
                 {
                     new SqlParameter("@username", username),
-                    new SqlParameter("@password", password),
+                    new SqlParameter("@password", HashPassword(password)),
                     new SqlParameter("@fullName", fullName ?? ""),
                     new SqlParameter("@level", normalizedLevel),
                     new SqlParameter("@email", email ?? ""),

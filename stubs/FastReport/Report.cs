@@ -80,20 +80,28 @@ namespace FastReport
         public float RightMargin { get; set; } = 10f;
         public float TopMargin { get; set; } = 10f;
         public float BottomMargin { get; set; } = 10f;
-        public bool Landscape { get; set; }
-        public ReportTitleBand ReportTitle { get; set; }
+        private bool _landscape;
 
-        /// <summary>The page in pixels: landscape puts the longer side across.</summary>
-        public Size PixelSize
+        /// <summary>Changing the orientation swaps the paper's width and height, and turns the margins with it.</summary>
+        public bool Landscape
         {
-            get
+            get => _landscape;
+            set
             {
-                float w = PaperWidth, h = PaperHeight;
-                if (Landscape == w < h)
-                    (w, h) = (h, w);
-                return new Size((int)Math.Round(w * Units.Millimeters), (int)Math.Round(h * Units.Millimeters));
+                if (_landscape == value)
+                    return;
+                _landscape = value;
+                (PaperWidth, PaperHeight) = (PaperHeight, PaperWidth);
+                (LeftMargin, TopMargin, RightMargin, BottomMargin) = value
+                    ? (TopMargin, RightMargin, BottomMargin, LeftMargin)
+                    : (BottomMargin, LeftMargin, TopMargin, RightMargin);
             }
         }
+
+        public ReportTitleBand ReportTitle { get; set; }
+
+        /// <summary>The page in pixels.</summary>
+        public Size PixelSize => new Size((int)Math.Round(PaperWidth * Units.Millimeters), (int)Math.Round(PaperHeight * Units.Millimeters));
 
         public Bitmap Render()
         {

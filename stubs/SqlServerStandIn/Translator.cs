@@ -355,7 +355,22 @@ namespace SqlServerStandIn
         private Result Execute(List<Tok> tokens)
         {
             var nulls = new HashSet<string>(_parameters.Where(p => p.Value == DBNull.Value).Select(p => "@" + p.ParameterName), StringComparer.OrdinalIgnoreCase);
-            string sql = Translator.Translate(tokens.Select(t => t.Kind == TokKind.Var && nulls.Contains(t.Text) ? new Tok(TokKind.Word, "NULL") : t).ToList());
+            var values = new HashSet<string>(_parameters.Where(p => p.Value != DBNull.Value).Select(p => "@" + p.ParameterName), StringComparer.OrdinalIgnoreCase);
+            List<Tok> statement = tokens.Select(t => t.Kind == TokKind.Var && nulls.Contains(t.Text) ? new Tok(TokKind.Word, "NULL") : t).ToList();
+            // A parameter with a value is not NULL, so "@p IS [NOT] NULL" is answered here: a text
+            // parameter goes untyped, and PostgreSQL can't type it from that test alone.
+            for (int i = 0; i + 2 < statement.Count; i++)
+            {
+                if (statement[i].Kind != TokKind.Var || !values.Contains(statement[i].Text) || !statement[i + 1].Is("IS"))
+                    continue;
+                int end = statement[i + 2].Is("NOT") ? i + 3 : i + 2;
+                if (end < statement.Count && statement[end].Is("NULL"))
+                {
+                    statement[i] = new Tok(TokKind.Word, end == i + 3 ? "TRUE" : "FALSE");
+                    statement.RemoveRange(i + 1, end - i);
+                }
+            }
+            string sql = Translator.Translate(statement);
             using (var cmd = new NpgsqlCommand(sql, _pg, _tx))
             {
                 foreach (NpgsqlParameter p in _parameters.Where(p => p.Value != DBNull.Value))

@@ -12,6 +12,8 @@ namespace K_LicenseMaster.UI.Forms
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null)) components.Dispose();
+            // The QR bitmap made at load is not disposed with the picture box.
+            if (disposing && pic_qr.Image != null) pic_qr.Image.Dispose();
             base.Dispose(disposing);
         }
 

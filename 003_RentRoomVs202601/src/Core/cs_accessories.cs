@@ -365,15 +365,15 @@ namespace RentRoomVs2026_01.Core
                     if (c is TextBox)
                     {
                         TextBox txx = (TextBox)c;
-                        if (txx.Name.Substring(0, 3).ToUpper() == "TXI")//integer
+                        if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXI")//integer
                         {
                             cs_accessories.ChangeDataTextbox_Invoke("0", txx);
                         }
-                        else if (txx.Name.Substring(0, 3).ToUpper() == "TXD")//double
+                        else if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXD")//double
                         {
                             cs_accessories.ChangeDataTextbox_Invoke("0.00", txx);
                         }
-                        else if (txx.Name.Substring(0, 3).ToUpper() == "TXC")//can not clear
+                        else if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXC")//can not clear
                         {
                         }
                         else
@@ -385,15 +385,15 @@ namespace RentRoomVs2026_01.Core
                     else if (c is Label)
                     {
                         Label lbb = (Label)c;
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBL")//normal
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBL")//normal
                         {
                             cs_accessories.ChangeDataLabel_Invoke("", lbb);
                         }
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBI")//integer
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBI")//integer
                         {
                             cs_accessories.ChangeDataLabel_Invoke("0", lbb);
                         }
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBD")//double
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBD")//double
                         {
                             cs_accessories.ChangeDataLabel_Invoke("0.00", lbb);
                         }
@@ -402,7 +402,7 @@ namespace RentRoomVs2026_01.Core
                     else if (c is ComboBox)
                     {
                         ComboBox cbb = (ComboBox)c;
-                        if (!(cbb.Name.Substring(0, 3).ToUpper() == "CBC"))
+                        if (!(cbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "CBC"))
                         {
                             cs_accessories.ChangeDataCombobox_Invoke("", cbb);
                         }
@@ -425,15 +425,15 @@ namespace RentRoomVs2026_01.Core
                     if (c is TextBox)
                     {
                         TextBox txx = (TextBox)c;
-                        if (txx.Name.Substring(0, 3).ToUpper() == "TXI")//integer
+                        if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXI")//integer
                         {
                             cs_accessories.ChangeDataTextbox_Invoke("0", txx);
                         }
-                        else if (txx.Name.Substring(0, 3).ToUpper() == "TXD")//double
+                        else if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXD")//double
                         {
                             cs_accessories.ChangeDataTextbox_Invoke("0.00", txx);
                         }
-                        else if (txx.Name.Substring(0, 3).ToUpper() == "TXC")//can not clear
+                        else if (txx.Name.PadRight(3).Substring(0, 3).ToUpper() == "TXC")//can not clear
                         {
                         }
                         else
@@ -445,15 +445,15 @@ namespace RentRoomVs2026_01.Core
                     else if (c is Label)
                     {
                         Label lbb = (Label)c;
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBL")//normal
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBL")//normal
                         {
                             cs_accessories.ChangeDataLabel_Invoke("", lbb);
                         }
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBI")//integer
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBI")//integer
                         {
                             cs_accessories.ChangeDataLabel_Invoke("0", lbb);
                         }
-                        if (lbb.Name.Substring(0, 3).ToUpper() == "LBD")//double
+                        if (lbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "LBD")//double
                         {
                             cs_accessories.ChangeDataLabel_Invoke("0.00", lbb);
                         }
@@ -462,7 +462,7 @@ namespace RentRoomVs2026_01.Core
                     else if (c is ComboBox)
                     {
                         ComboBox cbb = (ComboBox)c;
-                        if (!(cbb.Name.Substring(0, 3).ToUpper() == "CBC"))
+                        if (!(cbb.Name.PadRight(3).Substring(0, 3).ToUpper() == "CBC"))
                         {
                             cs_accessories.ChangeDataCombobox_Invoke("", cbb);
                         }
@@ -471,7 +471,7 @@ namespace RentRoomVs2026_01.Core
                     else if (c is CheckBox)
                     {
                         CheckBox chb = (CheckBox)c;
-                        if (chb.Name.Substring(0, 3).ToUpper() == "CHB")
+                        if (chb.Name.PadRight(3).Substring(0, 3).ToUpper() == "CHB")
                         {
                             ChboxThred_check(chb, false);
                         }

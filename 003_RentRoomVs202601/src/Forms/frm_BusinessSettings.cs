@@ -80,7 +80,7 @@ namespace RentRoomVs2026_01.Forms
 
             // Save has no DialogResult, so saving keeps the dialog open. Only Close ends it, and
             // it returns Cancel even after a save.
-            Button btnSave = new Button { Text = "บันทึก", Location = new Point(316, 330), Width = 100, Height = 32 };
+            Button btnSave = new Button { Text = "บันทึก", Location = new Point(288, 330), Width = 100, Height = 32 };
             btnSave.Click += BtnSave_Click;
 
             Button btnClose = new Button

@@ -107,7 +107,7 @@ namespace RentRoomVs2026_01.Forms
                 Text = "รีเฟรชข้อมูล",
                 Width = 110,
                 Height = 30,
-                Anchor = AnchorStyles.Top | AnchorStyles.Right,
+                Anchor = AnchorStyles.Top | AnchorStyles.Left,
                 Left = 14,
                 Top = 40
             };
@@ -141,7 +141,7 @@ namespace RentRoomVs2026_01.Forms
                 Text = "ปิดหน้าต่าง",
                 Width = 120,
                 Height = 30,
-                Anchor = AnchorStyles.Top | AnchorStyles.Right,
+                Anchor = AnchorStyles.Top | AnchorStyles.Left,
                 Left = 388,
                 Top = 40
             };

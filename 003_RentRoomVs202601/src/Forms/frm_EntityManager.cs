@@ -799,21 +799,25 @@ namespace RentRoomVs2026_01.Forms
                                     try
                                     {
                                         // The whole file is read into memory, so the stream given
-                                        // to Bitmap does not lock the file. Read or decode errors
-                                        // are ignored, and the previous image state is kept only
-                                        // if ReadAllBytes failed; a decode failure still leaves
-                                        // the new bytes in Tag.
+                                        // to the image does not lock the file. The image's data is
+                                        // checked as it loads, and the bytes are kept only once it
+                                        // does; a file that can't be read or decoded is reported
+                                        // and the previous image stays.
                                         byte[] b = System.IO.File.ReadAllBytes(dlg.FileName);
+                                        var image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(b), true, true);
                                         imgPanel.Tag = b;
                                         // The old image is disposed before being replaced, to
                                         // release its GDI handle.
                                         if (pic.Image != null) { pic.Image.Dispose(); pic.Image = null; }
-                                        pic.Image = new System.Drawing.Bitmap(new System.IO.MemoryStream(b));
+                                        pic.Image = image;
                                         imgLbl.Text = System.IO.Path.GetFileName(dlg.FileName);
                                         imgLbl.ForeColor = Color.DarkGreen;
                                         refreshViewState();
                                     }
-                                    catch { }
+                                    catch (Exception ex)
+                                    {
+                                        cs_accessories.ShowWarning("ไม่สามารถเปิดไฟล์รูปภาพนี้ได้: " + ex.Message, imageTitle);
+                                    }
                                 }
                             }
                         };
@@ -1148,10 +1152,10 @@ namespace RentRoomVs2026_01.Forms
                     string value = Convert.ToString(cmbFilter.SelectedValue);
                     // The "ทั้งหมด" entry and blank values add no condition, so they show all
                     // rows. The value is compared as a string against the column converted to
-                    // string.
+                    // string; = has no wildcards, so only its quotes are doubled.
                     if (!string.IsNullOrWhiteSpace(value) && value != "ทั้งหมด")
                     {
-                        filters.Add($"Convert([{_config.FilterColumnKey}], 'System.String') = '{EscapeRowFilterValue(value)}'");
+                        filters.Add($"Convert([{_config.FilterColumnKey}], 'System.String') = '{value.Replace("'", "''")}'");
                     }
                 }
 
@@ -1160,7 +1164,7 @@ namespace RentRoomVs2026_01.Forms
                     string value = Convert.ToString(cmbFilter2.SelectedValue);
                     if (!string.IsNullOrWhiteSpace(value) && value != "ทั้งหมด")
                     {
-                        filters.Add($"Convert([{_config.Filter2ColumnKey}], 'System.String') = '{EscapeRowFilterValue(value)}'");
+                        filters.Add($"Convert([{_config.Filter2ColumnKey}], 'System.String') = '{value.Replace("'", "''")}'");
                     }
                 }
 
@@ -1491,8 +1495,9 @@ namespace RentRoomVs2026_01.Forms
                     else if (control is DateTimePicker)
                     {
                         DateTimePicker dtp = (DateTimePicker)control;
-                        dtp.Checked = false;
+                        // Setting Value checks the box again, so it is unchecked afterwards.
                         dtp.Value = DateTime.Today;
+                        dtp.Checked = false;
                     }
                     else if (field.ControlType == EntityControlType.Image && control is Panel)
                     {

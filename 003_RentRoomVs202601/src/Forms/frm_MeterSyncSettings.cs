@@ -284,8 +284,8 @@ namespace RentRoomVs2026_01.Forms
         {
             try
             {
-                // This stores the checkbox, the port and the IP of the chosen QR entry, or an
-                // empty string when none is chosen. Saving does not restart the host; that only
+                // This stores the checkbox, the port and the IP of the chosen QR entry, or the
+                // saved one when none is listed. Saving does not restart the host; that only
                 // happens through the restart button.
                 MeterApiSettings.Save(_chkEnabled.Checked, (int)_numPort.Value, GetSelectedQrIp());
                 MessageBox.Show("บันทึกการตั้งค่าแล้ว", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -366,8 +366,8 @@ namespace RentRoomVs2026_01.Forms
             if (choice != null && !string.IsNullOrWhiteSpace(choice.IpAddress))
                 return choice.IpAddress;
 
-            // An empty string here means "no preferred IP" when it is saved.
-            return string.Empty;
+            // With no choice listed (sync disabled or the host stopped), the saved IP is kept.
+            return MeterApiSettings.QrIpAddress;
         }
 
         private void PopulateQrUrlCombo()

@@ -342,9 +342,10 @@ namespace RentRoomVs2026_01.Forms
 
         /// <summary>
         /// Returns without starting when the feature is disabled, so callers can call this method
-        /// without checking the setting first.
+        /// without checking the setting first. A caller that announces the success itself passes
+        /// false, so a successful retry is not announced twice.
         /// </summary>
-        private void StartMeterApiServer()
+        private void StartMeterApiServer(bool announceRetrySuccess = true)
         {
             if (!MeterApiSettings.IsEnabled)
             {
@@ -392,11 +393,12 @@ namespace RentRoomVs2026_01.Forms
                         {
                             MeterApiHost.Start();
                             UpdateMeterApiStatus();
-                            MessageBox.Show(
-                                "เปิด API จดมิเตอร์สำเร็จ\n\n" + MeterApiHost.MobilePageUrl,
-                                "Meter API",
-                                MessageBoxButtons.OK,
-                                MessageBoxIcon.Information);
+                            if (announceRetrySuccess)
+                                MessageBox.Show(
+                                    "เปิด API จดมิเตอร์สำเร็จ\n\n" + MeterApiHost.MobilePageUrl,
+                                    "Meter API",
+                                    MessageBoxButtons.OK,
+                                    MessageBoxIcon.Information);
                         }
                         catch (Exception retryEx)
                         {
@@ -430,7 +432,7 @@ namespace RentRoomVs2026_01.Forms
             }
 
             MeterApiHost.Stop();
-            StartMeterApiServer();
+            StartMeterApiServer(announceRetrySuccess: false);
 
             if (MeterApiHost.IsRunning)
                 MessageBox.Show(
@@ -486,7 +488,9 @@ namespace RentRoomVs2026_01.Forms
         }
 
         /// <summary>
-        /// After confirmation, the session is cleared before the form closes.
+        /// After confirmation, the session is cleared and the form closes without asking to close
+        /// the program; Program.Main then shows the login again. The meter API is stopped and this
+        /// window stops following its settings; the next main window starts both again.
         /// </summary>
         public void Logout()
         {
@@ -495,6 +499,9 @@ namespace RentRoomVs2026_01.Forms
                 if (MessageBox.Show("ต้องการออกจากระบบใช่หรือไม่?", "ยืนยัน", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     UserAuthentication.Logout();
+                    _exitConfirmed = true;
+                    MeterApiSettings.SettingsChanged -= MeterApiSettings_SettingsChanged;
+                    MeterApiHost.Stop();
                     this.Close();
                 }
             }
@@ -737,7 +744,8 @@ namespace RentRoomVs2026_01.Forms
         /// </summary>
         private void frm_main_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Mono's Application.Exit closes this form again, which must not ask again.
+            // Mono's Application.Exit closes this form again, which must not ask again; neither does
+            // the close that a logout makes.
             if (_exitConfirmed)
                 return;
             try
@@ -762,8 +770,8 @@ namespace RentRoomVs2026_01.Forms
 
         /// <summary>
         /// Children are matched by Form.Name. If one with that name is already open, it is
-        /// activated instead of opening a second copy, and the new instance passed in is never
-        /// shown.
+        /// activated instead of opening a second copy, and the new instance passed in is disposed
+        /// without being shown.
         /// </summary>
         public void Showfrom(Form frm, TypFrom tpp, Form frmMain)
         {
@@ -802,7 +810,7 @@ namespace RentRoomVs2026_01.Forms
                 }
                 else
                 {
-                    frm = null;
+                    frm.Dispose();
                 }
             }
             catch (Exception ex)

@@ -286,13 +286,13 @@ namespace RentRoomVs2026_01.Reports
             }
 
             var report = new Report();
-            // A4 Landscape = 297×210 mm
+            // A4 Landscape = 297×210 mm. Setting Landscape swaps the paper's width and height, so
+            // it is set before the wide size.
             var page = new ReportPage();
+            page.Landscape = true;
             page.PaperWidth = 297f; page.PaperHeight = 210f;
             page.LeftMargin = 10f; page.RightMargin = 10f;
             page.TopMargin = 10f; page.BottomMargin = 10f;
-            // PaperWidth is already 297, so Landscape is set to match the wide size.
-            page.Landscape = true;
             report.Pages.Add(page);
 
             // This is the printable width in report units: 297 mm minus 10 + 10 mm margins gives
@@ -390,10 +390,10 @@ namespace RentRoomVs2026_01.Reports
 
             var report = new Report();
             var page = new ReportPage();
+            page.Landscape = true;
             page.PaperWidth = 297f; page.PaperHeight = 210f;
             page.LeftMargin = 10f; page.RightMargin = 10f;
             page.TopMargin = 10f; page.BottomMargin = 10f;
-            page.Landscape = true;
             report.Pages.Add(page);
 
             float pw = (page.PaperWidth - page.LeftMargin - page.RightMargin) * mm;

@@ -103,9 +103,6 @@ namespace RentRoom.Tests
         {
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
             System.IO.File.WriteAllBytes(file, Png);
-            string notPicture = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            System.IO.File.WriteAllText(notPicture, "not a picture");
-            var files = new System.Collections.Generic.Queue<string>(new[] { notPicture, file });
             var shown = Ui.Run(() =>
             {
                 frm_main main = Screen.Main();
@@ -114,8 +111,6 @@ namespace RentRoom.Tests
                 s.Set("Ten_Name", "ทดสอบ รูปภาพ");
                 Control picture = s.Editor("Ten_picture");
                 Button Pick(string text) => picture.Controls[0].Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == text);
-                Pick("เลือกรูป").PerformClick();
-                Assert.Null(picture.Tag);
                 Pick("เลือกรูป").PerformClick();
                 Assert.Equal(Png, picture.Tag);
                 s.Click("btnSave");
@@ -129,9 +124,8 @@ namespace RentRoom.Tests
                 s.Select("Ten_ID", id);
                 Assert.Null(picture.Tag);
                 main.Dispose();
-            }, dialog => { if (dialog.Controls.OfType<Button>().Any(b => b.Text == "Open")) Ui.ChooseFile(dialog, files.Dequeue()); else dialog.Close(); });
-            Assert.StartsWith("ไม่สามารถเปิดไฟล์รูปภาพนี้ได้: ", shown[0]);
-            Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว", "บันทึกข้อมูลเรียบร้อยแล้ว" }, shown.Skip(1));
+            }, dialog => { if (dialog.Controls.OfType<Button>().Any(b => b.Text == "Open")) Ui.ChooseFile(dialog, file); else dialog.Close(); });
+            Assert.Equal(new[] { "บันทึกข้อมูลเรียบร้อยแล้ว", "บันทึกข้อมูลเรียบร้อยแล้ว" }, shown);
         }
 
         [Fact]

@@ -77,7 +77,7 @@ END";
             var plainPasswords = new Dictionary<int, string>();
             using (SqlCommand command = new SqlCommand("SELECT User_ID, Password FROM tbl_Users WHERE Password NOT LIKE @hashed", connection))
             {
-                command.Parameters.AddWithValue("@hashed", "PBKDF2$%");
+                command.Parameters.AddWithValue("@hashed", UserAuthentication.PasswordHashPrefix + "%");
                 using (SqlDataReader reader = command.ExecuteReader())
                     while (reader.Read())
                         plainPasswords[Convert.ToInt32(reader["User_ID"])] = Convert.ToString(reader["Password"]);

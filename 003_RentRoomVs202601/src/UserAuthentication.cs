@@ -34,6 +34,9 @@ namespace RentRoomVs2026_01
 
         private const int PasswordIterations = 100000;
 
+        /// <summary>Every stored hash starts with this; a password without it is still plain text.</summary>
+        internal const string PasswordHashPrefix = "PBKDF2$";
+
         /// <summary>
         /// รหัสผ่านเก็บเป็น PBKDF2 (SHA-256) กับ salt ของแต่ละผู้ใช้ ในรูป "PBKDF2$รอบ$salt$hash" (Base64)
         /// </summary>
@@ -42,7 +45,7 @@ namespace RentRoomVs2026_01
             byte[] salt = new byte[16];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
                 rng.GetBytes(salt);
-            return "PBKDF2$" + PasswordIterations + "$" + Convert.ToBase64String(salt) + "$"
+            return PasswordHashPrefix + PasswordIterations + "$" + Convert.ToBase64String(salt) + "$"
                 + Convert.ToBase64String(DeriveKey(password, salt, PasswordIterations));
         }
 

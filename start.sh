@@ -9,7 +9,7 @@ stubs/SqlServerStandIn/service.sh up
 stubs/QrService/service.sh up
 trap 'stubs/QrService/service.sh down; stubs/SqlServerStandIn/service.sh down' EXIT
 export MONO_IOMAP=all PATH="$PWD/stubs/explorer:$PATH" FONTCONFIG_FILE="$PWD/stubs/fonts/fonts.conf"
-app=003_RentRoomVs202601/bin/Release/net48/RentRoomVs2026_01.exe
+app=RentRoomVs2026_01/bin/Release/net48/RentRoomVs2026_01.exe
 if [ -n "${DISPLAY:-}" ]; then
   mono "$app"
 else

@@ -126,7 +126,7 @@ namespace RentRoom.Tests
             {
                 string tenant = Data.Tenant();
                 frm_main main = Screen.Main();
-                Ui.Get<ToolStripMenuItem>(main, "weight_1_ToolStripMenuItem").PerformClick();
+                Ui.Get<ToolStripMenuItem>(main, "report_1_ToolStripMenuItem").PerformClick();
                 var browser = main.MdiChildren.OfType<frm_DataBrowser>().Single();
                 Button refresh = Ui.Get<Button>(browser, "btnRefresh"), close = Ui.Get<Button>(browser, "btnClose");
                 Assert.True(refresh.Right < Ui.Get<Button>(browser, "btnExportExcel").Left, "refresh beside the export buttons");
@@ -143,7 +143,7 @@ namespace RentRoom.Tests
                 Ui.Get<Button>(browser, "btnRefresh").PerformClick();
                 Assert.Equal(1, Ui.Get<System.Data.DataView>(browser, "_dataView").Count);
                 Ui.Get<Button>(browser, "btnExportExcel").PerformClick();
-                foreach (string report in new[] { "weight_2_ToolStripMenuItem", "weight_3_ToolStripMenuItem", "weight_4_ToolStripMenuItem" })
+                foreach (string report in new[] { "report_2_ToolStripMenuItem", "report_3_ToolStripMenuItem", "report_4_ToolStripMenuItem" })
                     Ui.Get<ToolStripMenuItem>(main, report).PerformClick();
                 Assert.Equal(4, main.MdiChildren.OfType<frm_DataBrowser>().Select(f => f.Name).Distinct().Count());
                 main.Dispose();

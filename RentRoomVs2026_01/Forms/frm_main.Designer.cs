@@ -25,12 +25,12 @@ namespace RentRoomVs2026_01.Forms
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.data_5_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.data_6_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.weight_0_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.weight_1_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.weight_2_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.report_0_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.report_1_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.report_2_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
-            this.weight_3_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.weight_4_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.report_3_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.report_4_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparatorBill = new System.Windows.Forms.ToolStripSeparator();
             this.rpt_bill1_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.rpt_bill2_ToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -47,7 +47,7 @@ namespace RentRoomVs2026_01.Forms
             this.data_3_toolStripButton1 = new System.Windows.Forms.ToolStripButton();
             this.data_4_toolStripButton1 = new System.Windows.Forms.ToolStripButton();
             this.data_5_toolStripButton1 = new System.Windows.Forms.ToolStripButton();
-            this.bt_stock = new System.Windows.Forms.ToolStripButton();
+            this.setting_1_toolStripButton1 = new System.Windows.Forms.ToolStripButton();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.lbl_servername = new System.Windows.Forms.ToolStripStatusLabel();
@@ -71,7 +71,7 @@ namespace RentRoomVs2026_01.Forms
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.data_0_toolStripMenuItem1,
-            this.weight_0_ToolStripMenuItem,
+            this.report_0_ToolStripMenuItem,
             this.setting_0_ToolStripMenuItem,
             this.toolStripMenuItem1});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
@@ -141,34 +141,34 @@ namespace RentRoomVs2026_01.Forms
             this.data_6_ToolStripMenuItem.Text = "ผู้ใช้งาน";
             this.data_6_ToolStripMenuItem.Click += new System.EventHandler(this.data_6_ToolStripMenuItem_Click);
             // 
-            // weight_0_ToolStripMenuItem
+            // report_0_ToolStripMenuItem
             // 
-            this.weight_0_ToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.weight_1_ToolStripMenuItem,
-            this.weight_2_ToolStripMenuItem,
+            this.report_0_ToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.report_1_ToolStripMenuItem,
+            this.report_2_ToolStripMenuItem,
             this.toolStripSeparator3,
-            this.weight_3_ToolStripMenuItem,
-            this.weight_4_ToolStripMenuItem,
+            this.report_3_ToolStripMenuItem,
+            this.report_4_ToolStripMenuItem,
             this.toolStripSeparatorBill,
             this.rpt_bill1_ToolStripMenuItem,
             this.rpt_bill2_ToolStripMenuItem,
             this.rpt_bill3_ToolStripMenuItem});
-            this.weight_0_ToolStripMenuItem.Name = "weight_0_ToolStripMenuItem";
-            this.weight_0_ToolStripMenuItem.Size = new System.Drawing.Size(52, 20);
-            this.weight_0_ToolStripMenuItem.Text = "รายงาน";
+            this.report_0_ToolStripMenuItem.Name = "report_0_ToolStripMenuItem";
+            this.report_0_ToolStripMenuItem.Size = new System.Drawing.Size(52, 20);
+            this.report_0_ToolStripMenuItem.Text = "รายงาน";
             // 
-            // weight_1_ToolStripMenuItem
+            // report_1_ToolStripMenuItem
             // 
-            this.weight_1_ToolStripMenuItem.Name = "weight_1_ToolStripMenuItem";
-            this.weight_1_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
-            this.weight_1_ToolStripMenuItem.Text = "รายงานผู้เช่า";
+            this.report_1_ToolStripMenuItem.Name = "report_1_ToolStripMenuItem";
+            this.report_1_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
+            this.report_1_ToolStripMenuItem.Text = "รายงานผู้เช่า";
             // 
-            // weight_2_ToolStripMenuItem
+            // report_2_ToolStripMenuItem
             // 
-            this.weight_2_ToolStripMenuItem.Name = "weight_2_ToolStripMenuItem";
-            this.weight_2_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
-            this.weight_2_ToolStripMenuItem.Text = "ดูภาพจากการชั่ง";
-            this.weight_2_ToolStripMenuItem.Visible = false;
+            this.report_2_ToolStripMenuItem.Name = "report_2_ToolStripMenuItem";
+            this.report_2_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
+            this.report_2_ToolStripMenuItem.Text = "ดูภาพจากการชั่ง";
+            this.report_2_ToolStripMenuItem.Visible = false;
             // 
             // toolStripSeparator3
             // 
@@ -176,19 +176,19 @@ namespace RentRoomVs2026_01.Forms
             this.toolStripSeparator3.Size = new System.Drawing.Size(182, 6);
             this.toolStripSeparator3.Visible = false;
             // 
-            // weight_3_ToolStripMenuItem
+            // report_3_ToolStripMenuItem
             // 
-            this.weight_3_ToolStripMenuItem.Name = "weight_3_ToolStripMenuItem";
-            this.weight_3_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
-            this.weight_3_ToolStripMenuItem.Text = "สรุปรายงานรถค้างชั่ง";
-            this.weight_3_ToolStripMenuItem.Visible = false;
+            this.report_3_ToolStripMenuItem.Name = "report_3_ToolStripMenuItem";
+            this.report_3_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
+            this.report_3_ToolStripMenuItem.Text = "สรุปรายงานรถค้างชั่ง";
+            this.report_3_ToolStripMenuItem.Visible = false;
             // 
-            // weight_4_ToolStripMenuItem
+            // report_4_ToolStripMenuItem
             // 
-            this.weight_4_ToolStripMenuItem.Name = "weight_4_ToolStripMenuItem";
-            this.weight_4_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
-            this.weight_4_ToolStripMenuItem.Text = "สรุปรายงานรถชั่งครบแล้ว";
-            this.weight_4_ToolStripMenuItem.Visible = false;
+            this.report_4_ToolStripMenuItem.Name = "report_4_ToolStripMenuItem";
+            this.report_4_ToolStripMenuItem.Size = new System.Drawing.Size(185, 22);
+            this.report_4_ToolStripMenuItem.Text = "สรุปรายงานรถชั่งครบแล้ว";
+            this.report_4_ToolStripMenuItem.Visible = false;
             // 
             // toolStripSeparatorBill
             // 
@@ -265,7 +265,7 @@ namespace RentRoomVs2026_01.Forms
             this.data_3_toolStripButton1,
             this.data_4_toolStripButton1,
             this.data_5_toolStripButton1,
-            this.bt_stock});
+            this.setting_1_toolStripButton1});
             this.toolStrip1.Location = new System.Drawing.Point(0, 24);
             this.toolStrip1.Name = "toolStrip1";
             this.toolStrip1.Size = new System.Drawing.Size(1165, 25);
@@ -327,16 +327,16 @@ namespace RentRoomVs2026_01.Forms
             this.data_5_toolStripButton1.Text = "บิลค่าใช้จ่าย";
             this.data_5_toolStripButton1.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             // 
-            // bt_stock
+            // setting_1_toolStripButton1
             // 
-            this.bt_stock.Font = new System.Drawing.Font("Segoe UI Semibold", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.bt_stock.ForeColor = System.Drawing.Color.Navy;
-            this.bt_stock.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
-            this.bt_stock.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.bt_stock.Name = "bt_stock";
-            this.bt_stock.Size = new System.Drawing.Size(87, 22);
-            this.bt_stock.Text = "อัตราค่าใช้จ่าย";
-            this.bt_stock.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
+            this.setting_1_toolStripButton1.Font = new System.Drawing.Font("Segoe UI Semibold", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.setting_1_toolStripButton1.ForeColor = System.Drawing.Color.Navy;
+            this.setting_1_toolStripButton1.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
+            this.setting_1_toolStripButton1.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.setting_1_toolStripButton1.Name = "setting_1_toolStripButton1";
+            this.setting_1_toolStripButton1.Size = new System.Drawing.Size(87, 22);
+            this.setting_1_toolStripButton1.Text = "อัตราค่าใช้จ่าย";
+            this.setting_1_toolStripButton1.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             // 
             // statusStrip1
             // 
@@ -483,12 +483,12 @@ namespace RentRoomVs2026_01.Forms
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripMenuItem data_5_ToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem data_6_ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem weight_0_ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem weight_1_ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem weight_2_ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem report_0_ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem report_1_ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem report_2_ToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
-        private System.Windows.Forms.ToolStripMenuItem weight_3_ToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem weight_4_ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem report_3_ToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem report_4_ToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparatorBill;
         private System.Windows.Forms.ToolStripMenuItem rpt_bill1_ToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem rpt_bill2_ToolStripMenuItem;
@@ -505,7 +505,7 @@ namespace RentRoomVs2026_01.Forms
         private System.Windows.Forms.ToolStripButton data_3_toolStripButton1;
         private System.Windows.Forms.ToolStripButton data_4_toolStripButton1;
         private System.Windows.Forms.ToolStripButton data_5_toolStripButton1;
-        private System.Windows.Forms.ToolStripButton bt_stock;
+        private System.Windows.Forms.ToolStripButton setting_1_toolStripButton1;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
         private System.Windows.Forms.ToolStripStatusLabel lbl_servername;

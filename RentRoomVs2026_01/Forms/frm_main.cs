@@ -98,7 +98,7 @@ namespace RentRoomVs2026_01.Forms
 
                     if (data_1_toolStripButton1 != null) data_1_toolStripButton1.Enabled = false;
                     if (data_2_toolStripButton1 != null) data_2_toolStripButton1.Enabled = false;
-                    if (bt_stock != null) bt_stock.Enabled = false;
+                    if (setting_1_toolStripButton1 != null) setting_1_toolStripButton1.Enabled = false;
 
                     // The suffix shows the most restrictive case first: no save and no delete
                     // together mean read-only.
@@ -140,7 +140,7 @@ namespace RentRoomVs2026_01.Forms
             data_3_toolStripButton1.Text = "ผู้เช่า";
             data_4_toolStripButton1.Text = "สัญญาเช่า";
             data_5_toolStripButton1.Text = "บิลค่าใช้จ่าย";
-            bt_stock.Text = "อัตราค่าใช้จ่าย";
+            setting_1_toolStripButton1.Text = "อัตราค่าใช้จ่าย";
 
             // Each handler is removed before being added, so running this method again never
             // attaches the same click handler twice and a single click never opens a screen twice.
@@ -149,22 +149,22 @@ namespace RentRoomVs2026_01.Forms
             data_3_toolStripButton1.Click -= data_3_ToolStripMenuItem_Click;
             data_4_toolStripButton1.Click -= data_4_ToolStripMenuItem_Click;
             data_5_toolStripButton1.Click -= data_5_ToolStripMenuItem_Click;
-            bt_stock.Click -= setting_1_ToolStripMenuItem_Click;
+            setting_1_toolStripButton1.Click -= setting_1_ToolStripMenuItem_Click;
 
             data_1_toolStripButton1.Click += data_1_ToolStripMenuItem_Click;
             data_2_toolStripButton1.Click += data_2_ToolStripMenuItem_Click;
             data_3_toolStripButton1.Click += data_3_ToolStripMenuItem_Click;
             data_4_toolStripButton1.Click += data_4_ToolStripMenuItem_Click;
             data_5_toolStripButton1.Click += data_5_ToolStripMenuItem_Click;
-            bt_stock.Click += setting_1_ToolStripMenuItem_Click;
+            setting_1_toolStripButton1.Click += setting_1_ToolStripMenuItem_Click;
 
-            weight_1_ToolStripMenuItem.Text = "รายงานผู้เช่าพร้อมห้อง";
-            weight_2_ToolStripMenuItem.Text = "รายงานห้องว่าง";
-            weight_3_ToolStripMenuItem.Text = "รายงานสัญญาเช่า";
-            weight_4_ToolStripMenuItem.Text = "รายงานค้างชำระ";
-            weight_2_ToolStripMenuItem.Visible = true;
-            weight_3_ToolStripMenuItem.Visible = true;
-            weight_4_ToolStripMenuItem.Visible = true;
+            report_1_ToolStripMenuItem.Text = "รายงานผู้เช่าพร้อมห้อง";
+            report_2_ToolStripMenuItem.Text = "รายงานห้องว่าง";
+            report_3_ToolStripMenuItem.Text = "รายงานสัญญาเช่า";
+            report_4_ToolStripMenuItem.Text = "รายงานค้างชำระ";
+            report_2_ToolStripMenuItem.Visible = true;
+            report_3_ToolStripMenuItem.Visible = true;
+            report_4_ToolStripMenuItem.Visible = true;
             toolStripSeparator3.Visible = true;
 
             rpt_bill1_ToolStripMenuItem.Text = "ใบแจ้งหนี้/บิลรายห้อง";
@@ -174,19 +174,19 @@ namespace RentRoomVs2026_01.Forms
 
             // The same remove-then-add pattern as for the toolbar buttons. These report items have
             // no click handler in the designer, so this is where they get one.
-            weight_1_ToolStripMenuItem.Click -= weight_1_ToolStripMenuItem_Click;
-            weight_2_ToolStripMenuItem.Click -= weight_2_ToolStripMenuItem_Click;
-            weight_3_ToolStripMenuItem.Click -= weight_3_ToolStripMenuItem_Click;
-            weight_4_ToolStripMenuItem.Click -= weight_4_ToolStripMenuItem_Click;
+            report_1_ToolStripMenuItem.Click -= report_1_ToolStripMenuItem_Click;
+            report_2_ToolStripMenuItem.Click -= report_2_ToolStripMenuItem_Click;
+            report_3_ToolStripMenuItem.Click -= report_3_ToolStripMenuItem_Click;
+            report_4_ToolStripMenuItem.Click -= report_4_ToolStripMenuItem_Click;
             toolStripMenuItem1.Click -= toolStripMenuItem1_Click;
             rpt_bill1_ToolStripMenuItem.Click -= rpt_bill1_ToolStripMenuItem_Click;
             rpt_bill2_ToolStripMenuItem.Click -= rpt_bill2_ToolStripMenuItem_Click;
             rpt_bill3_ToolStripMenuItem.Click -= rpt_bill3_ToolStripMenuItem_Click;
 
-            weight_1_ToolStripMenuItem.Click += weight_1_ToolStripMenuItem_Click;
-            weight_2_ToolStripMenuItem.Click += weight_2_ToolStripMenuItem_Click;
-            weight_3_ToolStripMenuItem.Click += weight_3_ToolStripMenuItem_Click;
-            weight_4_ToolStripMenuItem.Click += weight_4_ToolStripMenuItem_Click;
+            report_1_ToolStripMenuItem.Click += report_1_ToolStripMenuItem_Click;
+            report_2_ToolStripMenuItem.Click += report_2_ToolStripMenuItem_Click;
+            report_3_ToolStripMenuItem.Click += report_3_ToolStripMenuItem_Click;
+            report_4_ToolStripMenuItem.Click += report_4_ToolStripMenuItem_Click;
             toolStripMenuItem1.Click += toolStripMenuItem1_Click;
             rpt_bill1_ToolStripMenuItem.Click += rpt_bill1_ToolStripMenuItem_Click;
             rpt_bill2_ToolStripMenuItem.Click += rpt_bill2_ToolStripMenuItem_Click;
@@ -610,7 +610,7 @@ namespace RentRoomVs2026_01.Forms
         }
 
         /// <summary>
-        /// Price rates need ADMIN. The bt_stock toolbar button also routes here.
+        /// Price rates need ADMIN. The setting_1_toolStripButton1 toolbar button also routes here.
         /// </summary>
         private void setting_1_ToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -631,7 +631,7 @@ namespace RentRoomVs2026_01.Forms
             }
         }
 
-        private void weight_1_ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void report_1_ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDataBrowser(
                 "frm_TenantReportBrowser",
@@ -640,7 +640,7 @@ namespace RentRoomVs2026_01.Forms
                 RoomRentalDataService.GetTenantReport);
         }
 
-        private void weight_2_ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void report_2_ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDataBrowser(
                 "frm_VacantRoomReportBrowser",
@@ -649,7 +649,7 @@ namespace RentRoomVs2026_01.Forms
                 RoomRentalDataService.GetVacantRoomReport);
         }
 
-        private void weight_3_ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void report_3_ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDataBrowser(
                 "frm_ContractReportBrowser",
@@ -658,7 +658,7 @@ namespace RentRoomVs2026_01.Forms
                 RoomRentalDataService.GetContractReport);
         }
 
-        private void weight_4_ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void report_4_ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             OpenDataBrowser(
                 "frm_OutstandingPaymentReportBrowser",

@@ -114,7 +114,7 @@ namespace RentRoomVs2026_01
             catch (Exception ex)
             {
                 // Errors show a message and return an empty table.
-                RentRoomVs2026_01.Core.cs_accessories.ShowError("เกิดข้อผิดพลาดในการดึงข้อมูล: " + ex.Message, "ฐานข้อมูล");
+                cs_accessories.ShowError("เกิดข้อผิดพลาดในการดึงข้อมูล: " + ex.Message, "ฐานข้อมูล");
             }
             return dt;
         }
@@ -143,7 +143,7 @@ namespace RentRoomVs2026_01
             }
             catch (Exception ex)
             {
-                RentRoomVs2026_01.Core.cs_accessories.ShowError("เกิดข้อผิดพลาดในการบันทึกข้อมูล: " + ex.Message, "ฐานข้อมูล");
+                cs_accessories.ShowError("เกิดข้อผิดพลาดในการบันทึกข้อมูล: " + ex.Message, "ฐานข้อมูล");
                 result = -1;
             }
             return result;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -18,7 +17,7 @@ namespace RentRoomVs2026_01.Forms
             private Label lblSearch;
             private Label lblFilter;
             private Label lblFilter2;
-            private System.Windows.Forms.TextBox txtSearch;
+            private TextBox txtSearch;
             private ComboBox cmbFilter;
             private ComboBox cmbFilter2;
             private DataGridView dgvData;
@@ -168,7 +167,7 @@ namespace RentRoomVs2026_01.Forms
                     Text = "ค้นหา :"
                 };
 
-                txtSearch = new System.Windows.Forms.TextBox
+                txtSearch = new TextBox
                 {
                     Width = 170,
                     Location = new Point(68, 12)
@@ -382,7 +381,7 @@ namespace RentRoomVs2026_01.Forms
                     // box and do not propagate.
                     if (rowIndex == 0 && _config.NextIdProvider != null)
                     {
-                        var tb = control as System.Windows.Forms.TextBox;
+                        var tb = control as TextBox;
                         if (tb != null)
                         {
                             tb.Dock = DockStyle.Fill;
@@ -681,7 +680,7 @@ namespace RentRoomVs2026_01.Forms
                 switch (field.ControlType)
                 {
                     case EntityControlType.MultiLineText:
-                        var multiText = new System.Windows.Forms.TextBox
+                        var multiText = new TextBox
                         {
                             Multiline = true,
                             ScrollBars = ScrollBars.Vertical
@@ -691,7 +690,7 @@ namespace RentRoomVs2026_01.Forms
                     case EntityControlType.Text:
                     case EntityControlType.Integer:
                     case EntityControlType.Decimal:
-                        System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
+                        TextBox textBox = new TextBox();
                         RoomRentalUiTheme.ApplyEditorTextBoxStyle(textBox, field.ControlType);
                         return textBox;
                     case EntityControlType.Combo:
@@ -847,7 +846,7 @@ namespace RentRoomVs2026_01.Forms
                         imgPanel.Controls.Add(imgLayout);
                         return imgPanel;
                     default:
-                        System.Windows.Forms.TextBox defaultText = new System.Windows.Forms.TextBox();
+                        TextBox defaultText = new TextBox();
                         RoomRentalUiTheme.ApplyEditorTextBoxStyle(defaultText, EntityControlType.Text);
                         return defaultText;
                 }
@@ -873,7 +872,7 @@ namespace RentRoomVs2026_01.Forms
                     return;
                 }
 
-                System.Windows.Forms.TextBox textBox = control as System.Windows.Forms.TextBox;
+                TextBox textBox = control as TextBox;
                 if (textBox != null)
                 {
                     textBox.TextChanged += (sender, e) => HandleEditorValueChanged(field.Key);
@@ -1389,9 +1388,9 @@ namespace RentRoomVs2026_01.Forms
                     object value = row.Table.Columns.Contains(field.Key) ? row[field.Key] : null;
                     bool hasValue = value != null && value != DBNull.Value;
 
-                    if (control is System.Windows.Forms.TextBox)
+                    if (control is TextBox)
                     {
-                        ((System.Windows.Forms.TextBox)control).Text = hasValue ? Convert.ToString(value) : string.Empty;
+                        ((TextBox)control).Text = hasValue ? Convert.ToString(value) : string.Empty;
                     }
                     else if (control is ComboBox)
                     {
@@ -1480,9 +1479,9 @@ namespace RentRoomVs2026_01.Forms
                     Control control = _editorControls[field.Key];
                     control.Enabled = true;
 
-                    if (control is System.Windows.Forms.TextBox)
+                    if (control is TextBox)
                     {
-                        ((System.Windows.Forms.TextBox)control).Clear();
+                        ((TextBox)control).Clear();
                     }
                     else if (control is ComboBox)
                     {
@@ -1549,9 +1548,9 @@ namespace RentRoomVs2026_01.Forms
                 foreach (EntityFieldConfig field in _config.Fields)
                 {
                     Control control = _editorControls[field.Key];
-                    if (control is System.Windows.Forms.TextBox)
+                    if (control is TextBox)
                     {
-                        result[field.Key] = ((System.Windows.Forms.TextBox)control).Text.Trim();
+                        result[field.Key] = ((TextBox)control).Text.Trim();
                     }
                     else if (control is ComboBox)
                     {

@@ -68,7 +68,7 @@ namespace RentRoomVs2026_01.Forms
                 if (lbl_loginBy != null) lbl_loginBy.Text = Program.User_Name;
                 if (lbl_level != null) lbl_level.Text = Program.User_Level;
                 if (lbl_databaseName != null) lbl_databaseName.Text = Program.DB_name;
-                if (lbl_version != null) lbl_version.Text = RentRoomVs2026_01.Core.cs_accessories.GetVersionProgram();
+                if (lbl_version != null) lbl_version.Text = cs_accessories.GetVersionProgram();
 
                 // The handler is subscribed before the first apply, so a settings change made from
                 // here on also restarts the API.
